@@ -1,0 +1,48 @@
+using System;
+using Kingdee.BOS;
+using Kingdee.BOS.Cache;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.ServiceHelper;
+
+namespace Kingdee.BOS.MultiLang.Util
+{
+	public static class CacheManagerHelper
+	{
+		private const string _cacheKey = "Kingdee.BOS.MultiLang.Util.CacheManagerHelper.LoadMetaDataFromCache";
+
+		private static IKCacheManager _kcmgr;
+
+		/// <summary>
+		/// The manager is created once from the first caller's area cache key and reused for every
+		/// later context.
+		/// </summary>
+		private static IKCacheManager GetCacheManager(Context ctx)
+		{
+			if (_kcmgr == null)
+			{
+				_kcmgr = KCacheManagerFactory.Instance.GetCacheManager("Kingdee.BOS.MultiLang.Util.CacheManagerHelper.LoadMetaDataFromCache", ctx.GetAreaCacheKey());
+			}
+			return _kcmgr;
+		}
+
+		public static FormMetadata GetFormMetaData(Context ctx, string formID)
+		{
+			IKCacheManager cacheManager = GetCacheManager(ctx);
+			// A cached entry is used only if its Version still matches the current metadata
+			// version; otherwise it is reloaded and replaces the cached entry.
+			object obj = cacheManager.Get(formID);
+			if (obj != null && obj is FormMetadata)
+			{
+				FormMetadata formMetadata = obj as FormMetadata;
+				string formMetaDataVison = MetaDataServiceHelper.GetFormMetaDataVison(ctx, formID);
+				if (formMetaDataVison == formMetadata.Version)
+				{
+					return formMetadata;
+				}
+			}
+			FormMetadata formMetaData = MetaDataServiceHelper.GetFormMetaData(ctx, formID);
+			cacheManager.Put(formID, formMetaData);
+			return formMetaData;
+		}
+	}
+}

@@ -1,0 +1,627 @@
+using Kingdee.BOS.Core;
+using Kingdee.BOS.Core.CommonFilter;
+using Kingdee.BOS.Core.DynamicForm;
+using Kingdee.BOS.Core.DynamicForm.PlugIn.ControlModel;
+using Kingdee.BOS.Core.Enums;
+using Kingdee.BOS.Core.Metadata;
+using Kingdee.BOS.Core.Metadata.ControlElement;
+using Kingdee.BOS.Core.Metadata.EntityElement;
+using Kingdee.BOS.Core.Metadata.FieldElement;
+using Kingdee.BOS.Core.Permission;
+using Kingdee.BOS.Lang.Enum;
+using Kingdee.BOS.MultiLang.Const;
+using Kingdee.BOS.MultiLang.Core;
+using Kingdee.BOS.MultiLang.LangEntity;
+using Kingdee.BOS.MultiLang.Proxy;
+using Kingdee.BOS.MultiLang.ServiceHelper;
+using Kingdee.BOS.MultiLang.Trans;
+using Kingdee.BOS.Orm.DataEntity;
+using Kingdee.BOS.Resource;
+using Kingdee.BOS.ServiceHelper;
+using Kingdee.BOS.Util;
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Text;
+using System.Threading;
+using ResSourceType = Kingdee.BOS.Lang.Enum.LangEnums.ResSourceType;
+using Enu_MetaObjTransStatus = Kingdee.BOS.Core.Enums.BOSEnums.Enu_MetaObjTransStatus;
+
+namespace Kingdee.BOS.MultiLang.Util
+{
+    public static class LangToolUtil
+    {
+        /// <summary>
+        /// Adds filter, sort and list-column fields for each given field that has an appearance in
+        /// the layout. Fields already known to the filter object, matched by key ignoring case, are
+        /// skipped, so calling this again for the same fields adds nothing twice.
+        /// </summary>
+        public static void InitFilterFieldList(this IDynamicFormView filterView, LayoutInfo layoutInfo, List<Field> fields)
+        {
+            ICommonFilterModelService iModelService = (ICommonFilterModelService)filterView.Model;
+            foreach (Field field2 in fields)
+            {
+                string key = field2.Key;
+                if (!iModelService.FilterObject.GetAllFieldNames().Exists((string f) => f.Equals(key, StringComparison.OrdinalIgnoreCase)))
+                {
+                    FieldAppearance appearance = layoutInfo.GetFieldAppearance(key);
+                    if (appearance != null)
+                    {
+                        if (appearance.IsFilterVisible())
+                        {
+                            FilterField filterField;
+                            // Lookup fields filter on the source display name as text, so their
+                            // storage type is forced to varchar whatever the field's own type is.
+                            if (field2 is ILookUpField)
+                            {
+                                filterField = new FilterLookUpField();
+                                ((FilterLookUpField)filterField).LookUpField = (ILookUpField)field2;
+                                ((FilterLookUpField)filterField).SrcFieldName = ((ILookUpField)field2).SrcDisplayFieldName;
+                                filterField.FieldType = SqlStorageType.Sqlvarchar;
+                            }
+                            else
+                            {
+                                filterField = new FilterField();
+                                filterField.FieldType = (SqlStorageType)field2.FieldType;
+                            }
+                            filterField.Key = field2.Key;
+                            filterField.Caption = field2.Name;
+                            filterField.FieldName = field2.FieldName;
+                            filterField.EntityKey = field2.EntityKey;
+                            filterField.CompareGroupID = appearance.Field.ConditionType;
+                            filterField.Editor = appearance.CreateFilterEditorControl();
+                            iModelService.FilterObject.AddField(filterField);
+                        }
+                        if (appearance.IsSortVisible())
+                        {
+                            SortField sortField = new SortField();
+                            sortField.Caption = field2.Name;
+                            sortField.FieldName = field2.Key;
+                            sortField.EntityKey = appearance.EntityKey;
+                            iModelService.SortObject.AddField(sortField);
+                        }
+                        if (appearance.IsListVisible())
+                        {
+                            ColumnField columnField = new ColumnField();
+                            columnField.Caption = field2.Name;
+                            columnField.Key = field2.Key;
+                            columnField.FieldName = field2.FieldName;
+                            columnField.EntityKey = appearance.EntityKey;
+                            columnField.Visible = appearance.IsDefaultVisible();
+                            columnField.DefaultVisible = appearance.IsDefaultVisible();
+                            columnField.ColIndex = appearance.Field.ListTabIndex;
+                            iModelService.ColumnObject.AddField(columnField);
+                        }
+                    }
+                }
+            }
+            // Passing null clears any entity restriction, so every field added so far can be
+            // chosen. The overload below narrows this afterwards when given entities.
+            iModelService.FilterObject.SetSelectEntity(null);
+            iModelService.SortObject.SetSelectEntity(null);
+            iModelService.ColumnObject.SetSelectEntity(null);
+        }
+
+        /// <summary>
+        /// With entity keys, only those entities' fields are added and the pickers are limited to
+        /// them. With null or an empty list, fields of every entry entity are added and no
+        /// restriction is set.
+        /// </summary>
+        public static void InitFilterFieldList(this IDynamicFormView filterView, List<string> entities = null)
+        {
+            ICommonFilterModelService iModelService = (ICommonFilterModelService)filterView.Model;
+            if (entities != null && entities.Count > 0)
+            {
+                StringBuilder stringBuilder = new StringBuilder();
+                for (int i = 0; i < entities.Count; i++)
+                {
+                    Entity entity1 = filterView.ParentFormView.BillBusinessInfo.GetEntity(entities[i]);
+                    if (entity1 != null)
+                    {
+                        LangToolUtil.InitFilterFieldList(filterView, filterView.ParentFormView.LayoutInfo, entity1.Fields);
+                    }
+                    // The key is appended even when the entity is not found, so unknown keys still
+                    // appear in the selection string.
+                    stringBuilder.Append("," + entities[i]);
+                }
+                if (stringBuilder.Length > 0)
+                {
+                    // The list is wrapped in commas on both sides, e.g. keys "A" and "B" give
+                    // ",A,B,", so each key can be found as ",key," without partial matches.
+                    stringBuilder.Append(",");
+                    iModelService.FilterObject.SetSelectEntity(stringBuilder.ToString());
+                    iModelService.SortObject.SetSelectEntity(stringBuilder.ToString());
+                    iModelService.ColumnObject.SetSelectEntity(stringBuilder.ToString());
+                    return;
+                }
+            }
+            else
+            {
+                foreach (Entity entity2 in filterView.ParentFormView.BillBusinessInfo.Entrys)
+                {
+                    LangToolUtil.InitFilterFieldList(filterView, filterView.ParentFormView.LayoutInfo, entity2.Fields);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A blank userId falls back to the current context user. A null userId throws on ToString
+        /// before that check.
+        /// </summary>
+        public static DynamicObject GetUserData(Context ctx, object userId)
+        {
+            if (string.IsNullOrWhiteSpace(userId.ToString()))
+            {
+                userId = ctx.UserId;
+            }
+            FormMetadata formMetaData = CacheManagerHelper.GetFormMetaData(ctx, "SEC_User");
+            DynamicObject result = BusinessDataServiceHelper.LoadSingle(ctx, userId, formMetaData.BusinessInfo.GetDynamicObjectType(), null);
+            return result;
+        }
+
+        /// <summary>
+        /// Applies each modified row's DestValue to every other entry row with the same
+        /// SourceValue, skipping the row itself, rows with DocumentStatus "C" and rows whose
+        /// InvalideStatus is not "A". Returns the zero-based entry indexes that were changed, in
+        /// the order they were matched.
+        /// </summary>
+        public static List<int> BatchTran(Context ctx, BusinessInfo businessInfo, List<DynamicObject> modifyData, DynamicObjectCollection entryDataObject, string histroyEntityKey)
+        {
+            List<DynamicObject> models = new List<DynamicObject>();
+            List<int> result = new List<int>();
+            foreach (DynamicObject dynamicObject in modifyData)
+            {
+                // Index into entryDataObject for the current pass. It restarts for each modified
+                // row, so one entry index can appear in the result more than once when two
+                // modified rows share a SourceValue.
+                int num = 0;
+                foreach (DynamicObject dynamicObject2 in (IEnumerable<DynamicObject>)entryDataObject)
+                {
+                    // Values are compared with ToString, so a null SourceValue, Id, DocumentStatus
+                    // or InvalideStatus throws here instead of being skipped.
+                    if (dynamicObject2["SourceValue"].ToString() == dynamicObject["SourceValue"].ToString() && dynamicObject2["Id"].ToString() != dynamicObject["Id"].ToString() && dynamicObject2["DocumentStatus"].ToString() != "C" && dynamicObject2["InvalideStatus"].ToString() == "A")
+                    {
+                        dynamicObject2["DestValue"] = dynamicObject["DestValue"].ToString();
+                        // Status "B" marks the entry as translated but not yet past "C".
+                        // BatchCancelTran only reverts rows in this state.
+                        dynamicObject2["DocumentStatus"] = "B";
+                        dynamicObject2["ModifierId_Id"] = ctx.UserId;
+                        dynamicObject2["ModifierId"] = LangToolUtil.GetUserData(ctx, ctx.UserId);
+                        dynamicObject2["ModifyDate"] = DateTime.Now;
+                        // The history entry is read from the matched row under the caller-supplied
+                        // key, so each changed row keeps its own change log.
+                        DynamicObjectCollection dynamicObjectCollection = (DynamicObjectCollection)dynamicObject2[histroyEntityKey];
+                        DynamicObject dynamicObject3 = new DynamicObject(dynamicObjectCollection.DynamicCollectionItemPropertyType);
+                        dynamicObject3["ModDate"] = DateTime.Now;
+                        dynamicObject3["ModUserId_Id"] = ctx.UserId;
+                        dynamicObject3["ModUserId"] = LangToolUtil.GetUserData(ctx, ctx.UserId);
+                        // The history records only the new text. The previous DestValue is
+                        // overwritten above and is not kept.
+                        dynamicObject3["ModText"] = " --> " + dynamicObject["DestValue"].ToString();
+                        dynamicObjectCollection.Add(dynamicObject3);
+                        models.Add(dynamicObject2);
+                        result.Add(num);
+                    }
+                    num++;
+                }
+            }
+            // All matched rows are saved in one call. When nothing matched, no save is made at
+            // all.
+            if (models.Count > 0)
+            {
+                BusinessDataServiceHelper.Save(ctx, businessInfo, models.ToArray(), null, "");
+            }
+            return result;
+        }
+
+        /// <summary>
+        /// Clears the translation of every other row sharing data's SourceValue that is in status
+        /// "B" and still valid, and resets them to status "A" with modifier, approver and
+        /// invalidation fields emptied.
+        /// </summary>
+        public static void BatchCancelTran(Context ctx, BusinessInfo businessInfo, DynamicObject data, DynamicObjectCollection entryDataObject, string histroyEntityKey)
+        {
+            List<DynamicObject> models = new List<DynamicObject>();
+            List<DynamicObject> list = (from tranData in entryDataObject
+                                        where tranData["SourceValue"].ToString() == data["SourceValue"].ToString() && tranData["Id"].ToString() != data["Id"].ToString() && tranData["DocumentStatus"].ToString() == "B" && tranData["InvalideStatus"].ToString() == "A"
+                                        orderby tranData["BillNo"]
+                                        select tranData).ToList<DynamicObject>();
+            foreach (DynamicObject dynamicObject in list)
+            {
+                dynamicObject["DestValue"] = "";
+                dynamicObject["DocumentStatus"] = "A";
+                dynamicObject["ModifierId_Id"] = "0";
+                dynamicObject["ModifierId"] = null;
+                dynamicObject["ModifyDate"] = null;
+                dynamicObject["ApproverId_Id"] = "0";
+                dynamicObject["ApproveDate"] = null;
+                dynamicObject["InvaliderId_Id"] = "0";
+                dynamicObject["InvalideDate"] = null;
+                // Unlike BatchTran, the history line is added to the source row data, not to the
+                // row being reset. One "cancel" line is added per reverted row.
+                DynamicObjectCollection dynamicObjectCollection = (DynamicObjectCollection)data[histroyEntityKey];
+                DynamicObject dynamicObject2 = new DynamicObject(dynamicObjectCollection.DynamicCollectionItemPropertyType);
+                dynamicObject2["ModDate"] = DateTime.Now;
+                dynamicObject2["ModUserId_Id"] = ctx.UserId;
+                dynamicObject2["ModUserId"] = LangToolUtil.GetUserData(ctx, ctx.UserId);
+                dynamicObject2["ModText"] = ResManager.LoadKDString("取消翻译!", "002439030013945", SubSystemType.BOS, new object[0]);
+                dynamicObjectCollection.Add(dynamicObject2);
+                models.Add(dynamicObject);
+            }
+            // Each row is saved in its own call, so a failure partway leaves earlier rows saved.
+            // Note that data, which holds the new history lines, is not in this list.
+            foreach (DynamicObject dynamicObject3 in models)
+            {
+                BusinessDataServiceHelper.Save(ctx, businessInfo, dynamicObject3, null, "");
+            }
+        }
+
+        /// <summary>
+        /// Bar items with no entry in the permission map are always allowed. Only mapped items go
+        /// through the function permission check.
+        /// </summary>
+        public static bool IsAuthorizePermission(Context ctx, string formId, string barItemKey)
+        {
+            if (!DbConst.BarItemKeyPerItemMap.ContainsKey(barItemKey))
+            {
+                return true;
+            }
+            string itemId = DbConst.BarItemKeyPerItemMap[barItemKey];
+            BusinessObject businessObject = new BusinessObject();
+            businessObject.Id = formId;
+            businessObject.PermissionControl = 1;
+            PermissionAuthResult permissionAuthResult = PermissionServiceHelper.FuncPermissionAuth(ctx, businessObject, itemId);
+            return permissionAuthResult.Passed;
+        }
+
+        /// <summary>
+        /// Keys are model type ids and values are the tables that hold each model type's data.
+        /// </summary>
+        public static Dictionary<int, string> GetModelTypeTables()
+        {
+            Dictionary<int, string> dictionary = new Dictionary<int, string>();
+            dictionary.Add(790, "T_META_CONVERTRULE");
+            dictionary.Add(770, "T_BF_PROCDEF");
+            dictionary.Add(780, "T_BF_WRITEBACKRULE");
+            dictionary.Add(760, "T_BF_DEFVERSION");
+            return dictionary;
+        }
+
+        public static Dictionary<ResSourceType, string> GetResSourceTypeFormIdDictionary()
+        {
+            return new Dictionary<ResSourceType, string>
+            {
+                {
+                    ResSourceType.CodeString,
+                    FormIdConst.BOS_LangCodeStringTransBill
+                },
+                {
+                    ResSourceType.InitializeData,
+                    FormIdConst.BOS_LangInitDataTransBill
+                },
+                {
+                    ResSourceType.Page,
+                    FormIdConst.BOS_LangFormTransBill
+                }
+            };
+        }
+
+        /// <summary>
+        /// Copies the DestValue of the single selected row that passes the filter to every other
+        /// row with the same SourceValue, ignoring case, whose DestValue differs. Returns the
+        /// changed rows keyed by propertykey. Zero or several selected rows only show a notice, and
+        /// the result is empty.
+        /// </summary>
+        public static Dictionary<string, DynamicObject> SyncCurSelectRow(IDynamicFormView view, string entrykey, AbstractDynamicObjectFilter filter, string propertykey = "SourceEntryId")
+        {
+            Dictionary<string, DynamicObject> dictionary = new Dictionary<string, DynamicObject>();
+            List<DynamicObject> list = new List<DynamicObject>();
+            Entity entity = view.BusinessInfo.GetEntity(entrykey);
+            int entryRowCount = view.Model.GetEntryRowCount(entity.Key);
+            if (entryRowCount > 0)
+            {
+                EntryGrid control = view.GetControl<EntryGrid>(entrykey);
+                foreach (int row in control.GetSelectedRows())
+                {
+                    DynamicObject entityDataObject = view.Model.GetEntityDataObject(entity, row);
+                    if (filter.Filter(entityDataObject))
+                    {
+                        list.Add(entityDataObject);
+                    }
+                }
+            }
+            if (list.Count != 1)
+            {
+                view.ShowMessage("请选择或只允许选一行分录！", MessageBoxType.Notice);
+                return dictionary;
+            }
+            DynamicObject dynamicObject = list.First<DynamicObject>();
+            string sourceValue = dynamicObject["SourceValue"].ToString();
+            string text = dynamicObject["DestValue"].ToString();
+            int num = 0;
+            for (int i = 0; i < entryRowCount; i++)
+            {
+                DynamicObject entityDataObject2 = view.Model.GetEntityDataObject(entity, i);
+                // Rows that already hold the same DestValue, ignoring case, are left alone and not
+                // counted.
+                if (!object.Equals(dynamicObject, entityDataObject2) && StringUtils.EqualsIgnoreCase(sourceValue, entityDataObject2["SourceValue"].ToString()) && !StringUtils.EqualsIgnoreCase(text, entityDataObject2["DestValue"].ToString()))
+                {
+                    view.Model.SetValue("FDestValue", text, i);
+                    // If two rows share the same propertykey value, the later row replaces the
+                    // earlier one in the dictionary, so it can hold fewer entries than the count
+                    // shown in the message.
+                    dictionary[entityDataObject2[propertykey].ToString()] = entityDataObject2;
+                    num++;
+                }
+            }
+            if (num > 0)
+            {
+                view.UpdateView(entrykey);
+                view.ShowMessage(string.Format("同步了{0}行词条的目标语言，确定后请保存！", num), MessageBoxType.Notice);
+            }
+            else
+            {
+                view.ShowMessage("未找到需要同步的词条！", MessageBoxType.Notice);
+            }
+            return dictionary;
+        }
+
+        /// <summary>
+        /// Runs the action under the user's locale as the thread culture when it differs, then
+        /// restores the earlier culture. The restore is not in a finally block, so an exception
+        /// from the action leaves the user culture in place.
+        /// </summary>
+        public static void DoContextAction(Context ctx, Action action)
+        {
+            CultureInfo cultureInfo = null;
+            if (CultureInfo.CurrentCulture.LCID != ctx.UserLocale.LCID)
+            {
+                cultureInfo = Thread.CurrentThread.CurrentCulture;
+                Thread.CurrentThread.CurrentCulture = new CultureInfo(ctx.UserLocale.LCID);
+            }
+            if (action != null)
+            {
+                action.Invoke();
+            }
+            if (cultureInfo != null)
+            {
+                Thread.CurrentThread.CurrentCulture = cultureInfo;
+            }
+        }
+
+        /// <summary>
+        /// If the database context does not list the destination language both as used and as
+        /// system language, a copy is made that holds only the source and destination languages, so
+        /// dbCtx itself is not changed.
+        /// </summary>
+        public static void UpdateMetaDataItem(Context mlCtx, LangToolContext langToolCtx, Context dbCtx)
+        {
+            int sourceLocaleId = int.Parse(langToolCtx.SourceLocaleID);
+            int destLocaleId = int.Parse(langToolCtx.DestLocaleID);
+            Context context = dbCtx;
+            if (!context.UseLanguageIds.Contains(destLocaleId) || !context.SysLanguageIds.Contains(destLocaleId))
+            {
+                context = (Context)ObjectUtils.CreateCopy(context);
+                context.SysLanguages = new List<LanguageInfo>();
+                context.UseLanguages = new List<LanguageInfo>();
+                LangToolUtil.AddLanguageToContext(context, sourceLocaleId);
+                LangToolUtil.AddLanguageToContext(context, destLocaleId);
+            }
+            MultiLangMetaDataProxy multiLangMetaDataProxy = new MultiLangMetaDataProxy(mlCtx, langToolCtx, context);
+            bool flag;
+            // The returned flag is not used here.
+            Dictionary<string, MetaDataMultiLangTransItem> items = multiLangMetaDataProxy.GetMetaDataMultiLangTransItems(out flag, true, null);
+            FormMetadata toTranslateMetaData = multiLangMetaDataProxy.GetToTranslateMetaData();
+            LangToolUtil.UpdateMetadataItems(items, toTranslateMetaData, sourceLocaleId, destLocaleId);
+            multiLangMetaDataProxy.SaveTranslatedMetaData();
+        }
+
+        public static void UpdateXmlDataItem(Context mlCtx, LangToolContext langToolCtx, Context dbCtx, int modeltypeid)
+        {
+            int sourceLocaleId = int.Parse(langToolCtx.SourceLocaleID);
+            int destLocaleId = int.Parse(langToolCtx.DestLocaleID);
+            Context context = dbCtx;
+            if (!context.UseLanguageIds.Contains(destLocaleId) || !context.SysLanguageIds.Contains(destLocaleId))
+            {
+                context = (Context)ObjectUtils.CreateCopy(context);
+                context.SysLanguages = new List<LanguageInfo>();
+                context.UseLanguages = new List<LanguageInfo>();
+                LangToolUtil.AddLanguageToContext(context, sourceLocaleId);
+                LangToolUtil.AddLanguageToContext(context, destLocaleId);
+            }
+            MultiLangXmlProxy multiLangXmlProxy = new MultiLangXmlProxy(mlCtx, langToolCtx, context, modeltypeid);
+            bool flag;
+            Dictionary<string, MetaDataMultiLangTransItem> items = multiLangXmlProxy.GetMetaDataMultiLangTransItems(out flag, true, null);
+            AbstractBusinessMetadata toTranslateMetaData = multiLangXmlProxy.GetToTranslateMetaData();
+            LangToolUtil.UpdateMetadataItems(items, toTranslateMetaData, sourceLocaleId, destLocaleId);
+            multiLangXmlProxy.SaveTranslatedMetaData();
+        }
+
+        public static void UpdateViewDataItem(Context mlCtx, LangToolContext langToolCtx, Context dbCtx, string dependencyObjectId)
+        {
+            int sourceLocaleId = int.Parse(langToolCtx.SourceLocaleID);
+            int destLocaleId = int.Parse(langToolCtx.DestLocaleID);
+            Context context = dbCtx;
+            if (!context.UseLanguageIds.Contains(destLocaleId) || !context.SysLanguageIds.Contains(destLocaleId))
+            {
+                context = (Context)ObjectUtils.CreateCopy(context);
+                context.SysLanguages = new List<LanguageInfo>();
+                context.UseLanguages = new List<LanguageInfo>();
+                LangToolUtil.AddLanguageToContext(context, sourceLocaleId);
+                LangToolUtil.AddLanguageToContext(context, destLocaleId);
+            }
+            MultiLangViewDataProxy multiLangViewDataProxy = new MultiLangViewDataProxy(mlCtx, langToolCtx, context, dependencyObjectId);
+            bool flag;
+            Dictionary<string, MetaDataMultiLangTransItem> items = multiLangViewDataProxy.GetMetaDataMultiLangTransItems(out flag, true, null);
+            FormMetadata toTranslateMetaData = multiLangViewDataProxy.GetToTranslateMetaData();
+            LangToolUtil.UpdateMetadataItems(items, toTranslateMetaData, sourceLocaleId, destLocaleId);
+            multiLangViewDataProxy.SaveTranslatedMetaData();
+        }
+
+        /// <summary>
+        /// Only for source 2052 and destination 3076 is every item's DestValue rebuilt from its
+        /// SourceValue with S2T, replacing any existing translation. The name in the destination
+        /// language is always cut to DbConst.MetadataNameMaxLang characters.
+        /// </summary>
+        private static void UpdateMetadataItems(Dictionary<string, MetaDataMultiLangTransItem> items, AbstractBusinessMetadata metaData, int sourceLocaleId, int destLocaleId)
+        {
+            if (destLocaleId == 3076 && sourceLocaleId == 2052)
+            {
+                foreach (KeyValuePair<string, MetaDataMultiLangTransItem> keyValuePair in items)
+                {
+                    MetaDataMultiLangTransItem value = keyValuePair.Value;
+                    value.DestValue = KDTransTool.S2T(value.SourceValue, 3076);
+                }
+            }
+            // Indexing the name by destLocaleId assumes a value exists for it, because Length is
+            // read directly.
+            if (metaData.Name[destLocaleId].Length > DbConst.MetadataNameMaxLang)
+            {
+                metaData.Name[destLocaleId] = metaData.Name[destLocaleId].Substring(0, DbConst.MetadataNameMaxLang);
+            }
+        }
+
+        /// <summary>
+        /// Adds the locale to the used and system language lists when missing, so calling it again
+        /// does nothing. LocaleName comes from CultureInfo, which throws for an unknown LCID.
+        /// </summary>
+        public static void AddLanguageToContext(Context metaCtx, int localeId)
+        {
+            if (!metaCtx.UseLanguageIds.Contains(localeId))
+            {
+                metaCtx.UseLanguageIds.Add(localeId);
+                metaCtx.UseLanguages.Add(new LanguageInfo
+                {
+                    LocaleId = localeId,
+                    LocaleName = new CultureInfo(localeId).Name
+                });
+            }
+            if (!metaCtx.SysLanguageIds.Contains(localeId))
+            {
+                metaCtx.SysLanguageIds.Add(localeId);
+                metaCtx.SysLanguages.Add(new LanguageInfo
+                {
+                    LocaleId = localeId,
+                    LocaleName = new CultureInfo(localeId).Name
+                });
+            }
+        }
+
+        /// <summary>
+        /// Rewrites the translated metadata for each distinct ObjectId in the saved rows. Only Page
+        /// and Xml sources are handled. Returns false for other types, for an empty list, or when
+        /// any row lacks an ObjectId property.
+        /// </summary>
+        public static bool SaveOperateDataMeta(Context context, LangToolContext langContext, ResSourceType resSourceType, IEnumerable<DynamicObject> curSaveDatas)
+        {
+            if (resSourceType != ResSourceType.Page && resSourceType != ResSourceType.Xml)
+            {
+                return false;
+            }
+            if (ListUtils.IsEmpty<DynamicObject>(curSaveDatas) || curSaveDatas.FirstOrDefault((DynamicObject w) => !w.DynamicObjectType.Properties.ContainsKey("ObjectId")) != null)
+            {
+                return false;
+            }
+            List<string> list = new List<string>();
+            foreach (DynamicObject dynamicObject in curSaveDatas)
+            {
+                string text = dynamicObject["ObjectId"].ToString();
+                // Each object is processed once. For Xml, only the first row of each object
+                // decides the model type through its SourceEntryId.
+                if (!list.Contains(text))
+                {
+                    list.Add(text);
+                    LangToolContext langToolContext = new LangToolContext
+                    {
+                        FormID = text,
+                        SourceLocaleID = langContext.SourceLocaleID,
+                        DestLocaleID = langContext.DestLocaleID
+                    };
+                    if (resSourceType == ResSourceType.Page)
+                    {
+                        foreach (Context context2 in LangToolServiceHelper.GetSolutionDbContextsBylId(context, resSourceType, 0, text, int.Parse(langToolContext.SourceLocaleID), int.Parse(langToolContext.DestLocaleID), true))
+                        {
+                            // The destination language is added to the solution context before the
+                            // update, which changes the context returned by the service.
+                            AddLanguageToContext(context2, int.Parse(langToolContext.DestLocaleID));
+                            UpdateMetaDataItem(context, langToolContext, context2);
+                        }
+                    }
+                    else if (resSourceType == ResSourceType.Xml)
+                    {
+                        FormMetadata formMetadata = (FormMetadata)MetaDataServiceHelper.Load(context, FormIdConst.BOS_LangFormWordBill, true);
+                        DynamicObject dynamicObject2 = BusinessDataServiceHelper.LoadSingle(context, dynamicObject["SourceEntryId"], formMetadata.BusinessInfo.GetDynamicObjectType(), null);
+                        int modeltypeid;
+                        // Rows whose word record has no model type, or whose value is not a
+                        // positive integer, are skipped without error while the method still
+                        // returns true.
+                        if (dynamicObject2.DynamicObjectType.Properties.ContainsKey("ModelTypeId") && int.TryParse(dynamicObject2["ModelTypeId"].ToString(), out modeltypeid) && modeltypeid > 0)
+                        {
+                            foreach (Context context3 in LangToolServiceHelper.GetSolutionDbContextsBylId(context, resSourceType, modeltypeid, text, int.Parse(langToolContext.SourceLocaleID), int.Parse(langToolContext.DestLocaleID), false))
+                            {
+                                AddLanguageToContext(context3, int.Parse(langToolContext.DestLocaleID));
+                                UpdateXmlDataItem(context, langToolContext, context3, modeltypeid);
+                            }
+                        }
+                    }
+                }
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Returns "" for null so the caller can compare without a null check.
+        /// </summary>
+        public static string ToSafeString(this object value)
+        {
+            if (value == null)
+            {
+                return "";
+            }
+            return value.ToString();
+        }
+
+        /// <summary>
+        /// Returns sfyz unless some item counts as untranslated, in which case it returns xz at the
+        /// first such item. With checkWordPk false, items whose WordPK is 0 are ignored instead of
+        /// counting as untranslated. An empty list gives sfyz.
+        /// </summary>
+        public static Enu_MetaObjTransStatus GetTranslatedStatus(List<MetaDataMultiLangTransItem> items, bool checkWordPk = true)
+        {
+            Enu_MetaObjTransStatus enu_MetaObjTransStatus = Enu_MetaObjTransStatus.sfyz;
+            foreach (MetaDataMultiLangTransItem metaDataMultiLangTransItem in items)
+            {
+                if (checkWordPk || metaDataMultiLangTransItem.WordPK != 0)
+                {
+                    if (metaDataMultiLangTransItem.WordPK == 0)
+                    {
+                        enu_MetaObjTransStatus = Enu_MetaObjTransStatus.xz;
+                        break;
+                    }
+                    // A valid item (InValidStatus "A") counts as untranslated if it is still in
+                    // status "A", has no DestValue, or its source text differs, ignoring case,
+                    // from the source text it was translated from. Items that are not valid never
+                    // change the result.
+                    if (metaDataMultiLangTransItem.InValidStatus.ToString() == "A" && (metaDataMultiLangTransItem.DocumentStatus.ToString() == "A" || ObjectUtils.IsNullOrEmpty(metaDataMultiLangTransItem.DestValue) || !StringUtils.EqualsIgnoreCase(metaDataMultiLangTransItem.SourceValue, metaDataMultiLangTransItem.TranSourceValue)))
+                    {
+                        enu_MetaObjTransStatus = Enu_MetaObjTransStatus.xz;
+                        break;
+                    }
+                }
+            }
+            return enu_MetaObjTransStatus;
+        }
+
+        /// <summary>
+        /// Picks items that have no word record yet or whose source text changed since it was
+        /// translated, ignoring case.
+        /// </summary>
+        public static List<MetaDataMultiLangTransItem> GetUpdateTranslatedWords(List<MetaDataMultiLangTransItem> items)
+        {
+            return (from p in items
+                    where p.WordPK == 0 || !StringUtils.EqualsIgnoreCase(p.SourceValue, p.TranSourceValue)
+                    select p).ToList<MetaDataMultiLangTransItem>();
+        }
+    }
+}
