@@ -12,12 +12,14 @@ namespace Kingdee.BOS.MultiLang.LangEntity
     {
 
         /// <summary>
-        /// New items start with InValidStatus "A", the same code as BillStatus.Normal.
+        /// New items start valid and untranslated: InValidStatus and DocumentStatus "A", the same
+        /// code as BillStatus.Normal.
         /// </summary>
         public MetaDataMultiLangTransItem(LocaleValueItem item)
         {
             LocaleValueItem = item;
             InValidStatus = @"A";
+            DocumentStatus = @"A";
         }
 
         /// <summary>

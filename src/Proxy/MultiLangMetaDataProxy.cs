@@ -204,7 +204,7 @@ namespace Kingdee.BOS.MultiLang.Proxy
                 FormMultiLangMetaData.MetaData.OldId = FormMultiLangMetaData.MetaData.Id;
                 MetaDataServiceHelper.Save(MetaContext, FormMultiLangMetaData.MetaData);
 
-                MultiLangToolServiceHelper.UpdateMedadataVersion(MetaContext, LangContext.FormID, oldVersion);
+                LangToolServiceHelper.UpdateMedadataVersion(MetaContext, LangContext.FormID, oldVersion);
                 return true;
             }
             catch (Exception ex)

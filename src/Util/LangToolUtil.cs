@@ -550,7 +550,7 @@ namespace Kingdee.BOS.MultiLang.Util
                     }
                     else if (resSourceType == ResSourceType.Xml)
                     {
-                        FormMetadata formMetadata = (FormMetadata)MetaDataServiceHelper.Load(context, FormIdConst.BOS_LangFormWordBill, true);
+                        FormMetadata formMetadata = (FormMetadata)MetaDataServiceHelper.Load(context, "BOS_LangXmlWordBill", true);
                         DynamicObject dynamicObject2 = BusinessDataServiceHelper.LoadSingle(context, dynamicObject["SourceEntryId"], formMetadata.BusinessInfo.GetDynamicObjectType(), null);
                         int modeltypeid;
                         // Rows whose word record has no model type, or whose value is not a

@@ -48,7 +48,7 @@ namespace Kingdee.BOS.MultiLang.Util {
                 if (_indexInfoFormId == FormIdConst.BOS_LangXmlIndexBill) {
                     filterString += $" AND FMODELTYPEID = {this._modelTypeId} ";
                 }
-                Core.SqlBuilder.QueryBuilderParemeter parameter = new Core.SqlBuilder.QueryBuilderParemeter() {
+                Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter parameter = new Kingdee.BOS.Core.SqlBuilder.QueryBuilderParemeter() {
                     FormId = this._indexInfoFormId,
                     BusinessInfo = langIndexMetaData.BusinessInfo,
                     FilterClauseWihtKey =   filterString
