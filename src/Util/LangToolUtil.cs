@@ -238,9 +238,7 @@ namespace Kingdee.BOS.MultiLang.Util
                 dynamicObject["ApproveDate"] = null;
                 dynamicObject["InvaliderId_Id"] = "0";
                 dynamicObject["InvalideDate"] = null;
-                // Unlike BatchTran, the history line is added to the source row data, not to the
-                // row being reset. One "cancel" line is added per reverted row.
-                DynamicObjectCollection dynamicObjectCollection = (DynamicObjectCollection)data[histroyEntityKey];
+                DynamicObjectCollection dynamicObjectCollection = (DynamicObjectCollection)dynamicObject[histroyEntityKey];
                 DynamicObject dynamicObject2 = new DynamicObject(dynamicObjectCollection.DynamicCollectionItemPropertyType);
                 dynamicObject2["ModDate"] = DateTime.Now;
                 dynamicObject2["ModUserId_Id"] = ctx.UserId;
@@ -250,7 +248,6 @@ namespace Kingdee.BOS.MultiLang.Util
                 models.Add(dynamicObject);
             }
             // Each row is saved in its own call, so a failure partway leaves earlier rows saved.
-            // Note that data, which holds the new history lines, is not in this list.
             foreach (DynamicObject dynamicObject3 in models)
             {
                 BusinessDataServiceHelper.Save(ctx, businessInfo, dynamicObject3, null, "");
