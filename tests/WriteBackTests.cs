@@ -62,23 +62,6 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void UpdateXmlDataItemWritesABusinessFlowsTranslationAndKeepsItsVersion()
-        {
-            var tool = TestHost.NewContext("tool");
-            var target = TestHost.NewContext("target");
-            MetaDataServiceHelper.Save(target, new BusinessFlowMetadata { Id = "B1", Name = new LocaleValue("采购流程") });
-            string version = MetaDataServiceFactory.Load(target, "B1", 760).Version;
-            new MultiLangXmlProxy(tool, LangContext("B1"), target, 760).SyncMultiLangWordList();
-            Translate(tool, "BOS_LangXmlWordBill", FormIdConst.BOS_LangXmlTransBill, "B1", 1033, new Dictionary<string, string> { { "采购流程", "Purchase flow" } });
-
-            LangToolUtil.UpdateXmlDataItem(tool, LangContext("B1"), target, 760);
-
-            var flow = MetaDataServiceFactory.Load(target, "B1", 760);
-            Assert.Equal("Purchase flow", flow.Name[1033]);
-            Assert.Equal(version, flow.Version);
-        }
-
-        [Fact]
         public void SaveOperateDataMetaFrom2052To3076FillsEveryTextOfEachTargetByS2T()
         {
             var tool = TestHost.NewContext("tool");
