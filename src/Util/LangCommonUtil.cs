@@ -102,7 +102,7 @@ namespace Kingdee.BOS.MultiLang.Util
 							}
 						}
 						// Left null when the query returns no row, which clears the field.
-						view.Model.SetValue(key, value);
+						view.Model.SetValue(key, value, iRow);
 					}
 				}
 			});
