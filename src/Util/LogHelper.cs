@@ -17,7 +17,7 @@ namespace Kingdee.BOS.MultiLang.Util {
         /// </summary>
         public static void InitInstance() {
             System.Reflection.Assembly asm = System.Reflection.Assembly.GetCallingAssembly();
-            Uri uri = new Uri(Path.GetDirectoryName(asm.CodeBase));
+            Uri uri = new Uri(Path.GetDirectoryName(new Uri(asm.CodeBase).LocalPath));
 			
             // The second-level timestamp makes a new file per initialization; two initializations
             // in the same second share one file.
@@ -80,7 +80,7 @@ namespace Kingdee.BOS.MultiLang.Util {
             // NewInstance.
             System.Reflection.Assembly asm = System.Reflection.Assembly.GetCallingAssembly();
 
-            Uri uri = new Uri(Path.GetDirectoryName(asm.CodeBase));
+            Uri uri = new Uri(Path.GetDirectoryName(new Uri(asm.CodeBase).LocalPath));
 
             LogFilePath = Path.Combine(uri.LocalPath, string.Format(@"Log\{0}{1}.log", filename, DateTime.Now.ToString("yyyy-MM-dd_HH-mm-ss")));
         }

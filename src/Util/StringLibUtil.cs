@@ -37,6 +37,9 @@ namespace Kingdee.BOS.MultiLang.Util {
                     if (code >= minAscii && code <= maxAscii) {
                         return true;
                     }
+                    if (char.IsSurrogatePair(input, i)) {
+                        i++;
+                    }
                 }
                 catch (ArgumentException aex) {
                     if (!ignoreArgumentException) {
