@@ -25,7 +25,7 @@ namespace MultiLang.Tests
     {
         private static readonly string PackDir = Path.Combine(ConfigUtil.OutPutFolder, "1.0", "1033", "01BOS", "60");
 
-        /// <summary>The script files of locale 1033: the code names them "Data\\..._1033.sql" inside PackDir.</summary>
+        /// <summary>The script files of locale 1033: the code names them "Data\..._1033.sql" inside PackDir.</summary>
         private static string[] SqlFiles()
         {
             return Directory.Exists(PackDir) ? Directory.GetFiles(PackDir, "Data\\*_1033.sql") : new string[0];
