@@ -131,7 +131,7 @@ namespace Kingdee.BOS.Util
 
 namespace Kingdee.BOS.Core.Enums
 {
-    public enum SqlStorageType { Sqlvarchar = 167, Sqlnvarchar = 231, SqlInt = 56, SqlBigInt = 127, SqlDatetime = 61, SqlDecimal = 106 }
+    public enum SqlStorageType { Sqlvarchar = 167, Sqlnvarchar = 231, SqlBigInt = 127 }
 
     public static class BOSEnums
     {
@@ -146,7 +146,7 @@ namespace Kingdee.BOS.Core.Enums
         /// <summary>sfyz: translated; xz: to translate; NoComparison: no words.</summary>
         public enum Enu_MetaObjTransStatus { NoComparison = 0, xz = 1, sfyz = 2 }
 
-        public enum Enu_ListType { BASEDATA = 1, BILL = 2 }
+        public enum Enu_ListType { BASEDATA = 1 }
     }
 }
 

@@ -8,13 +8,12 @@ namespace Kingdee.BOS
 {
     public class Context
     {
-        public enum DataBaseCategory { TEST, FormalProduct, DEVELOPMENT, SQLServer, Oracle, SQLite }
+        public enum DataBaseCategory { TEST, FormalProduct, DEVELOPMENT, SQLServer, Oracle }
 
         /// <summary>Names the stand-in's database file in the data folder.</summary>
         public string DBId { get; set; }
         public string DataCenterName { get; set; }
         public long UserId { get; set; }
-        public string UserName { get; set; }
         public CultureInfo UserLocale { get; set; } = new CultureInfo(2052);
         public DataBaseCategory DatabaseType { get; set; } = DataBaseCategory.SQLServer;
         public List<LanguageInfo> UseLanguages { get; set; } = new List<LanguageInfo>();

@@ -105,8 +105,6 @@ namespace Kingdee.BOS
             if (value == null) return DBNull.Value;
             if (value is DynamicObject) return ((DynamicObject)value)[0] ?? DBNull.Value;
             if (value is DateTime) return ((DateTime)value).ToString("yyyy-MM-dd HH:mm:ss.fff", CultureInfo.InvariantCulture);
-            if (value is Enum) return Convert.ToInt32(value);
-            if (value is char) return value.ToString();
             return value;
         }
 

@@ -14,9 +14,9 @@ using Newtonsoft.Json;
 
 namespace Kingdee.BOS.Core.Metadata
 {
-    public enum Enu_DevType { Live, Extension }
+    public enum Enu_DevType { Live }
 
-    public enum EnumPkFieldType { Int, Long, String }
+    public enum EnumPkFieldType { Long, String }
 
     /// <summary>A text per locale id; a locale without a text reads as an empty string.</summary>
     public class LocaleValue : Dictionary<int, string>
@@ -218,11 +218,11 @@ namespace Kingdee.BOS.Core.Metadata.FormElement
         public LocaleValue Name { get; set; } = new LocaleValue();
     }
 
-    public class FormOperation { public string Key { get; set; } public LocaleValue OperationName { get; set; } }
+    public class FormOperation { }
 
-    public class FormBusinessService { public string Key { get; set; } public LocaleValue Description { get; set; } }
+    public class FormBusinessService { }
 
-    public class EntityServiceRule { public string Key { get; set; } public LocaleValue Description { get; set; } }
+    public class EntityServiceRule { }
 }
 
 namespace Kingdee.BOS.Core.Metadata.EntityElement
@@ -342,12 +342,12 @@ namespace Kingdee.BOS.Core.Metadata.StatusElement
 
 namespace Kingdee.BOS.Core.Metadata.BarElement
 {
-    public class BarItem { public string Key { get; set; } public LocaleValue Text { get; set; } }
+    public class BarItem { }
 }
 
 namespace Kingdee.BOS.Core.Metadata.FormValidationElement
 {
-    public class AbstractValidation { public string Key { get; set; } public LocaleValue Description { get; set; } }
+    public class AbstractValidation { }
 }
 
 namespace Kingdee.BOS.Core.Metadata.ControlElement

@@ -14,11 +14,11 @@ using Kingdee.BOS.Orm.DataEntity;
 
 namespace Kingdee.BOS.Core.DynamicForm
 {
-    public enum MessageType { Normal = 0, Warning = 1, FatalError = 2 }
+    public enum MessageType { Normal = 0, FatalError = 2 }
 
-    public enum MessageBoxType { Notice = 0, Advise = 1, Error = 2 }
+    public enum MessageBoxType { Notice = 0 }
 
-    public enum ShowType { Default = 0, Modal = 1, Floating = 2 }
+    public enum ShowType { Default = 0, Floating = 2 }
 
     public class OperateResult
     {

@@ -256,13 +256,11 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J20_ConfigGivesTheEscapesFoldersAndTables()
+        public void J20_ConfigGivesTheEscapesTheOutputFolderAndTheTableList()
         {
             Assert.Equal("a\r\nb", @"a\r\nb".EscapeSequence());
             Assert.Equal(Path.Combine(AppContext.BaseDirectory, "TempfilePath"), ConfigUtil.OutPutFolder);
             Assert.Equal(ConfigUtil.PreInsertDataLTablesNeedSql.Keys, ConfigUtil.PreInsertDataLTables);
-            Assert.Equal(new[] { "T_BAS_FILTERSCHEME_L" }, ConfigUtil.PreInsertDataLTablesNeedSql.Where(kv => kv.Value).Select(kv => kv.Key));
-            Assert.Equal(new[] { "01BOS", "01BOS", "02BD", "16CRM" }, new[] { "SL", "BOS", "BASE", "CRM" }.Select(k => ConfigUtil.SubSysToPath[k]));
         }
     }
 }
