@@ -20,7 +20,8 @@ using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using ResSourceType = Kingdee.BOS.Lang.Enum.LangEnums.ResSourceType;
 
-HostData.Folder = Path.Combine(Path.GetTempPath(), "multilang-example-" + Guid.NewGuid().ToString("N"));
+HostData.Folder = Path.Combine(Path.GetTempPath(), "multilang-example");
+if (Directory.Exists(HostData.Folder)) Directory.Delete(HostData.Folder, true);
 var langs = new List<LanguageInfo> { new LanguageInfo { LocaleId = 2052, LocaleName = "zh-CN" } };
 var toolCtx = new Context { DBId = "LangTool", UserId = 100, UseLanguages = langs, SysLanguages = langs };
 var targetCtx = new Context { DBId = "Target", UserId = 100, UseLanguages = langs, SysLanguages = langs };

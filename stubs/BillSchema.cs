@@ -6,18 +6,18 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Text.Json;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
+using Newtonsoft.Json.Linq;
 
 namespace Kingdee.BOS
 {
     internal class BillSchema
     {
         private static List<BillSchema> _all;
-        private JsonElement _root;
+        private readonly JObject _root;
 
         public string FormId { get; private set; }
 
@@ -47,14 +47,13 @@ namespace Kingdee.BOS
 
         private BillSchema(string json)
         {
-            _root = JsonDocument.Parse(json).RootElement;
-            FormId = _root.GetProperty("FormId").GetString();
+            _root = JObject.Parse(json);
+            FormId = (string)_root["FormId"];
         }
 
-        private static string Text(JsonElement e, string name)
+        private static string Text(JToken e, string name)
         {
-            JsonElement v;
-            return e.TryGetProperty(name, out v) ? v.GetString() : null;
+            return (string)e[name];
         }
 
         public FormMetadata ToMetadata()
@@ -62,10 +61,9 @@ namespace Kingdee.BOS
             var meta = new FormMetadata { Id = FormId, Version = "schema" };
             meta.BusinessInfo.Form = new Form { Id = FormId, Name = new LocaleValue(Text(_root, "Name") ?? FormId) };
             meta.BusinessInfo.Entrys.Add(BuildEntity(new HeadEntity { Key = "FBillHead" }, _root));
-            JsonElement entries;
-            if (_root.TryGetProperty("Entries", out entries))
+            if (_root["Entries"] != null)
             {
-                foreach (var e in entries.EnumerateArray())
+                foreach (var e in _root["Entries"])
                 {
                     meta.BusinessInfo.Entrys.Add(BuildEntity(new EntryEntity { Key = Text(e, "Key"), EntryName = Text(e, "Name") }, e));
                 }
@@ -73,7 +71,7 @@ namespace Kingdee.BOS
             return meta;
         }
 
-        private static Entity BuildEntity(Entity entity, JsonElement e)
+        private static Entity BuildEntity(Entity entity, JToken e)
         {
             entity.TableName = Text(e, "Table");
             entity.KeyColumn = Text(e, "KeyColumn");
@@ -84,9 +82,9 @@ namespace Kingdee.BOS
                 entity.KeyPropertyName = spec[0];
                 entity.KeyType = spec.Length > 1 ? spec[1] : null;
             }
-            foreach (var f in e.GetProperty("Fields").EnumerateArray())
+            foreach (var f in e["Fields"])
             {
-                string spec = f.GetString();
+                string spec = (string)f;
                 string column = null, defaultValue = null, type = "string";
                 int at = spec.IndexOf('@');
                 if (at >= 0) { column = spec.Substring(at + 1); spec = spec.Substring(0, at); }

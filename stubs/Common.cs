@@ -131,7 +131,7 @@ namespace Kingdee.BOS.Util
 
 namespace Kingdee.BOS.Core.Enums
 {
-    public enum SqlStorageType { Sqlvarchar = 167, Sqlnvarchar = 231, SqlBigInt = 127 }
+    public enum SqlStorageType { Sqlvarchar = 167 }
 
     public static class BOSEnums
     {

@@ -8,7 +8,7 @@ namespace Kingdee.BOS
 {
     public class Context
     {
-        public enum DataBaseCategory { TEST, FormalProduct, DEVELOPMENT, SQLServer, Oracle }
+        public enum DataBaseCategory { TEST, FormalProduct, DEVELOPMENT, SQLServer }
 
         /// <summary>Names the stand-in's database file in the data folder.</summary>
         public string DBId { get; set; }

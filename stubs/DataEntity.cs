@@ -2,7 +2,6 @@
 // Property names are compared without case.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 
@@ -85,10 +84,10 @@ namespace Kingdee.BOS.Orm.Metadata.DataEntity
 
 namespace Kingdee.BOS.Orm.DataEntity
 {
+    /// <summary>The stand-in saves every property of an object, so no change state is kept.</summary>
     public class DataEntityState
     {
-        public bool IsDirty { get; private set; }
-        public void SetDirty(bool dirty) { IsDirty = dirty; }
+        public void SetDirty(bool dirty) { }
     }
 
     public class DynamicObject
@@ -116,7 +115,7 @@ namespace Kingdee.BOS.Orm.DataEntity
         public object this[string name]
         {
             get { return _values[GetProperty(name).Ordinal]; }
-            set { _values[GetProperty(name).Ordinal] = value; DataEntityState.SetDirty(true); }
+            set { _values[GetProperty(name).Ordinal] = value; }
         }
 
         public object this[int index]

@@ -7,7 +7,6 @@ using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Microsoft.Data.Sqlite;
@@ -197,7 +196,6 @@ namespace Kingdee.BOS
                     coll.AddRange(LoadRows(conn, cp.ItemType, string.Format(" WHERE {0} = @parent", cp.ItemType.ParentColumn),
                         new[] { new SqlParam("@parent", DbType.Int64, obj[type.PrimaryKey.Ordinal]) }));
                 }
-                obj.DataEntityState.SetDirty(false);
             }
             return list;
         }
@@ -272,7 +270,6 @@ namespace Kingdee.BOS
                     SaveRow(conn, item, obj[key.Ordinal]);
                 }
             }
-            obj.DataEntityState.SetDirty(false);
         }
     }
 

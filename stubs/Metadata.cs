@@ -8,7 +8,6 @@ using Kingdee.BOS.Core.Metadata.ControlElement;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
-using Kingdee.BOS.Core.Metadata.StatusElement;
 using Kingdee.BOS.Orm.Metadata.DataEntity;
 using Newtonsoft.Json;
 

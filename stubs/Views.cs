@@ -18,7 +18,7 @@ namespace Kingdee.BOS.Core.DynamicForm
 
     public enum MessageBoxType { Notice = 0 }
 
-    public enum ShowType { Default = 0, Floating = 2 }
+    public enum ShowType { Floating = 2 }
 
     public class OperateResult
     {
@@ -273,10 +273,7 @@ namespace Kingdee.BOS.Core.List
 
 namespace Kingdee.BOS.Core.CommonFilter
 {
-    public class FilterParameter
-    {
-        public string FilterString { get; set; }
-    }
+    public class FilterParameter { }
 
     public class FilterShowParameter : DynamicForm.DynamicFormShowParameter
     {

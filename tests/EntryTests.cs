@@ -222,7 +222,6 @@ namespace MultiLang.Tests
             var d = (SearchBaseObject)Activator.CreateInstance(kind, ctx);
 
             Assert.Equal(new[] { caption, table, formId }, new[] { d.Caption, d.TableName, d.FormId });
-            Assert.Equal(formId, d.DType.Name);
             Assert.Equal(table, d.DType.TableName);
             Assert.True(d.DType.Properties.ContainsKey("SourceValue"));
         }

@@ -4,7 +4,6 @@ using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.DynamicForm;
 using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.MultiLang.Command.StateConvertCommand;
-using Kingdee.BOS.MultiLang.LangEntity;
 using Kingdee.BOS.MultiLang.Proxy;
 using Kingdee.BOS.MultiLang.Util;
 using Kingdee.BOS.Orm.DataEntity;
@@ -17,11 +16,6 @@ namespace MultiLang.Tests
     /// <summary>One short test for each of the jobs J1, J6 and J9, through the library as a form plug-in joins it.</summary>
     public class JobTests
     {
-        private static LangToolContext LangContext(string formId, string dest = "1033")
-        {
-            return new LangToolContext { FormID = formId, SourceLocaleID = "2052", DestLocaleID = dest, ListFormID = FormIdConst.BOS_LangFormTransBill };
-        }
-
         [Fact]
         public void J6_SyncCollectsTheFormsWordsWithAnIndexRecord()
         {
@@ -29,7 +23,7 @@ namespace MultiLang.Tests
             var target = TestHost.NewContext("target");
             MetaDataServiceHelper.Save(target, TestHost.SampleForm("F1", "销售订单", "客户", "数量"));
 
-            new MultiLangMetaDataProxy(tool, LangContext("F1"), target).SyncMultiLangWordList();
+            new MultiLangMetaDataProxy(tool, TestHost.LangContext("F1"), target).SyncMultiLangWordList();
 
             var words = TestHost.Load(tool, FormIdConst.BOS_LangFormWordBill, "FOBJECTID = 'F1'");
             Assert.Equal(new[] { "单据头", "销售订单", "客户", "数量", "明细" }.OrderBy(s => s), words.Select(w => w["SourceValue"].ToString()).OrderBy(s => s));
@@ -43,7 +37,7 @@ namespace MultiLang.Tests
             var tool = TestHost.NewContext("tool");
             var target = TestHost.NewContext("target");
             MetaDataServiceHelper.Save(target, TestHost.SampleForm("F1", "销售订单"));
-            new MultiLangMetaDataProxy(tool, LangContext("F1"), target).SyncMultiLangWordList();
+            new MultiLangMetaDataProxy(tool, TestHost.LangContext("F1"), target).SyncMultiLangWordList();
             var entry = TestHost.AddEntries(tool, FormIdConst.BOS_LangFormWordBill, FormIdConst.BOS_LangFormTransBill, "F1", 2052, 1033)
                 .First(e => e["SourceValue"].ToString() == "销售订单");
             entry["DestValue"] = "Sales Order";
@@ -71,13 +65,13 @@ namespace MultiLang.Tests
             MetaDataServiceHelper.Save(target, TestHost.SampleForm("F1", "销售订单"));
             string version = MetaDataServiceHelper.GetFormMetaDataVison(target, "F1");
             TestHost.AddSolution(tool, 2052, 1033, target);
-            new MultiLangMetaDataProxy(tool, LangContext("F1"), target).SyncMultiLangWordList();
+            new MultiLangMetaDataProxy(tool, TestHost.LangContext("F1"), target).SyncMultiLangWordList();
             var entry = TestHost.AddEntries(tool, FormIdConst.BOS_LangFormWordBill, FormIdConst.BOS_LangFormTransBill, "F1", 2052, 1033)
                 .First(e => e["SourceValue"].ToString() == "销售订单");
             entry["DestValue"] = "Sales Order";
             BusinessDataServiceHelper.Save(tool, entry);
 
-            Assert.True(LangToolUtil.SaveOperateDataMeta(tool, LangContext("F1"), ResSourceType.Page, new[] { entry }));
+            Assert.True(LangToolUtil.SaveOperateDataMeta(tool, TestHost.LangContext("F1"), ResSourceType.Page, new[] { entry }));
 
             Assert.Equal("Sales Order", ((FormMetadata)MetaDataServiceHelper.Load(target, "F1")).Name[1033]);
             Assert.Equal(version, MetaDataServiceHelper.GetFormMetaDataVison(target, "F1"));

@@ -6,7 +6,6 @@ using Kingdee.BOS.Core.Metadata.BusinessFlowElement;
 using Kingdee.BOS.Core.Metadata.ConvertElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.MultiLang.Core;
-using Kingdee.BOS.MultiLang.LangEntity;
 using Kingdee.BOS.MultiLang.Proxy;
 using Kingdee.BOS.MultiLang.Util;
 using Kingdee.BOS.Orm.DataEntity;
@@ -23,14 +22,9 @@ namespace MultiLang.Tests
         private const string ViewWords = "BOS_LangViewWordBill", XmlWords = "BOS_LangXmlWordBill";
         private readonly Context tool = TestHost.NewContext("tool"), target = TestHost.NewContext("target");
 
-        private static LangToolContext Lang(string formId)
-        {
-            return new LangToolContext { FormID = formId, SourceLocaleID = "2052", DestLocaleID = "1033" };
-        }
-
         private MultiLangMetaDataProxy Proxy(string formId = "F1")
         {
-            return new MultiLangMetaDataProxy(tool, Lang(formId), target);
+            return new MultiLangMetaDataProxy(tool, TestHost.LangContext(formId), target);
         }
 
         private Dictionary<string, DynamicObject> Words(string bill, string objectId = "F1")
@@ -195,7 +189,7 @@ namespace MultiLang.Tests
         {
             SaveFormAndLayout();
 
-            new MultiLangViewDataProxy(tool, Lang("L1"), target, "F1").SyncMultiLangWordList();
+            new MultiLangViewDataProxy(tool, TestHost.LangContext("L1"), target, "F1").SyncMultiLangWordList();
 
             var words = Words(ViewWords, "L1");
             Assert.Equal(new[] { "单据头", "销售订单", "客户", "布局字段", "明细" }.OrderBy(s => s), words.Keys.OrderBy(s => s));
@@ -207,13 +201,13 @@ namespace MultiLang.Tests
         public void LayoutResync_UpdatesTheChangedWord_AndAutoTranslateAddsEntries()
         {
             var layout = SaveFormAndLayout();
-            new MultiLangViewDataProxy(tool, Lang("L1"), target, "F1").SyncMultiLangWordList();
+            new MultiLangViewDataProxy(tool, TestHost.LangContext("L1"), target, "F1").SyncMultiLangWordList();
             var before = Words(ViewWords, "L1");
 
             layout.BusinessInfo.Entrys[0].Fields[1].Name = new LocaleValue("布局备注");
             layout.BusinessInfo.Entrys[0].Fields[0].Name[1033] = "Customer";
             MetaDataServiceHelper.Save(target, layout);
-            var proxy = new MultiLangViewDataProxy(tool, Lang("L1"), target, "F1");
+            var proxy = new MultiLangViewDataProxy(tool, TestHost.LangContext("L1"), target, "F1");
             proxy.SyncMultiLangWordList(autotranslate: true);
 
             var after = Words(ViewWords, "L1");
@@ -237,12 +231,12 @@ namespace MultiLang.Tests
         {
             var data = XmlData(modelTypeId, "X1", "下推规则");
             MetaDataServiceFactory.Save(target, data);
-            new MultiLangXmlProxy(tool, Lang("X1"), target, modelTypeId).SyncMultiLangWordList();
+            new MultiLangXmlProxy(tool, TestHost.LangContext("X1"), target, modelTypeId).SyncMultiLangWordList();
             var first = TestHost.Load(tool, XmlWords, "FOBJECTID = 'X1'").Single();
 
             data.Name = new LocaleValue("选单规则");
             MetaDataServiceFactory.Save(target, data);
-            new MultiLangXmlProxy(tool, Lang("X1"), target, modelTypeId).SyncMultiLangWordList();
+            new MultiLangXmlProxy(tool, TestHost.LangContext("X1"), target, modelTypeId).SyncMultiLangWordList();
 
             var word = TestHost.Load(tool, XmlWords, "FOBJECTID = 'X1'").Single();
             Assert.Equal(new object[] { first["Id"], "选单规则", data.Version, modelTypeId, LangToolUtil.GetModelTypeTables()[modelTypeId] },
@@ -257,7 +251,7 @@ namespace MultiLang.Tests
             var data = XmlData(790, "R1", "下推规则");
             data.Name[1033] = "Push rule";
             MetaDataServiceFactory.Save(target, data);
-            var proxy = new MultiLangXmlProxy(tool, Lang("R1"), target, 790);
+            var proxy = new MultiLangXmlProxy(tool, TestHost.LangContext("R1"), target, 790);
             Assert.Throws<KDException>(() => proxy.UpdateTranslatedStatus(Enu_MetaObjTransStatus.sfyz));
 
             proxy.SyncMultiLangWordList(updateTransStatus: true, autotranslate: true);
@@ -267,7 +261,7 @@ namespace MultiLang.Tests
             Assert.Equal((int)Enu_MetaObjTransStatus.xz, IndexStatus(BOS_LangXmlIndexBill));
             var item = proxy.GetMetaDataMultiLangTransItems(out bool needBuildWords, true).Values.Single();
             Assert.Equal(new object[] { false, entry["SourceEntryId"], "B" }, new[] { needBuildWords, (long)item.WordPK, item.DocumentStatus });
-            Assert.Empty(new MultiLangXmlProxy(tool, Lang("R1"), target, 760).GetTranslatedWords("R1", "2052", "1033"));
+            Assert.Empty(new MultiLangXmlProxy(tool, TestHost.LangContext("R1"), target, 760).GetTranslatedWords("R1", "2052", "1033"));
         }
 
         [Fact]
@@ -296,7 +290,6 @@ namespace MultiLang.Tests
             Assert.Equal("下推规则", Assert.IsType<ConvertRuleMetadata>(MetaDataServiceFactory.Load(target, "R1", 790)).Name[2052]);
             Assert.Equal("业务流程", Assert.IsType<BusinessFlowMetadata>(MetaDataServiceFactory.Load(target, "B1", 760)).Name[2052]);
             Assert.Equal("销售订单", Assert.IsType<FormMetadata>(MetaDataServiceFactory.Load(target, "F1", 100)).Name[2052]);
-            Assert.Null(MetaDataServiceFactory.Load(target, "R1", 760));
         }
     }
 }

@@ -10,6 +10,7 @@ using Kingdee.BOS.Core.Metadata;
 using Kingdee.BOS.Core.Metadata.EntityElement;
 using Kingdee.BOS.Core.Metadata.FieldElement;
 using Kingdee.BOS.Core.Metadata.FormElement;
+using Kingdee.BOS.MultiLang.LangEntity;
 using Kingdee.BOS.Orm.DataEntity;
 using Kingdee.BOS.ServiceHelper;
 using Xunit;
@@ -20,9 +21,13 @@ namespace MultiLang.Tests
 {
     public static class TestHost
     {
+        /// <summary>The data folder of the run, emptied when it starts.</summary>
+        public static readonly string Folder = Path.Combine(Path.GetTempPath(), "multilang-tests");
+
         static TestHost()
         {
-            HostData.Folder = Path.Combine(Path.GetTempPath(), "multilang-tests-" + Guid.NewGuid().ToString("N"));
+            if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+            HostData.Folder = Folder;
         }
 
         /// <summary>A context on a database of its own, for user 100 with Chinese as its language.</summary>
@@ -45,6 +50,12 @@ namespace MultiLang.Tests
             form.BusinessInfo.Entrys.Add(head);
             form.BusinessInfo.Entrys.Add(new EntryEntity { Key = "FEntity", EntryName = "FEntity", Name = new LocaleValue("明细") });
             return form;
+        }
+
+        /// <summary>The tool's context for translating the object from 2052 in the list of form translations.</summary>
+        public static LangToolContext LangContext(string formId = "F1", string dest = "1033")
+        {
+            return new LangToolContext { FormID = formId, SourceLocaleID = "2052", DestLocaleID = dest, ListFormID = FormIdConst.BOS_LangFormTransBill };
         }
 
         public static BusinessInfo Bill(Context ctx, string formId)

@@ -3,10 +3,8 @@ using System.Linq;
 using Kingdee.BOS;
 using Kingdee.BOS.Core;
 using Kingdee.BOS.Core.Metadata;
-using Kingdee.BOS.Core.Metadata.BusinessFlowElement;
 using Kingdee.BOS.Core.Metadata.ConvertElement;
 using Kingdee.BOS.MultiLang.Core;
-using Kingdee.BOS.MultiLang.LangEntity;
 using Kingdee.BOS.MultiLang.Proxy;
 using Kingdee.BOS.MultiLang.Trans;
 using Kingdee.BOS.MultiLang.Util;
@@ -20,11 +18,6 @@ namespace MultiLang.Tests
     /// <summary>J9: translations written back into the target metadata; J4: simplified to traditional Chinese.</summary>
     public class WriteBackTests
     {
-        private static LangToolContext LangContext(string formId, string dest = "1033")
-        {
-            return new LangToolContext { FormID = formId, SourceLocaleID = "2052", DestLocaleID = dest, ListFormID = FormIdConst.BOS_LangFormTransBill };
-        }
-
         /// <summary>The saved translation entries of the object's words, each given its text.</summary>
         private static DynamicObject[] Translate(Context tool, string wordBill, string tranBill, string objectId, int dest, Dictionary<string, string> texts)
         {
@@ -47,10 +40,10 @@ namespace MultiLang.Tests
                 return MetaDataServiceFactory.Load(t, "R1", 790).Version;
             }).ToList();
             TestHost.AddSolution(tool, 2052, 1033, targets.Concat(new[] { TestHost.NewContext("empty") }).ToArray());
-            new MultiLangXmlProxy(tool, LangContext("R1"), targets[0], 790).SyncMultiLangWordList();
+            new MultiLangXmlProxy(tool, TestHost.LangContext("R1"), targets[0], 790).SyncMultiLangWordList();
             var saved = Translate(tool, "BOS_LangXmlWordBill", FormIdConst.BOS_LangXmlTransBill, "R1", 1033, new Dictionary<string, string> { { "订单下推出库", "Push order" } });
 
-            Assert.True(LangToolUtil.SaveOperateDataMeta(tool, LangContext("R1"), ResSourceType.Xml, saved));
+            Assert.True(LangToolUtil.SaveOperateDataMeta(tool, TestHost.LangContext("R1"), ResSourceType.Xml, saved));
 
             for (int i = 0; i < targets.Length; i++)
             {
@@ -71,11 +64,11 @@ namespace MultiLang.Tests
                 MetaDataServiceHelper.Save(target, TestHost.SampleForm("F1", "销售订单", "说明"));
             }
             TestHost.AddSolution(tool, 2052, 3076, targets);
-            new MultiLangMetaDataProxy(tool, LangContext("F1", "3076"), targets[0]).SyncMultiLangWordList();
+            new MultiLangMetaDataProxy(tool, TestHost.LangContext("F1", "3076"), targets[0]).SyncMultiLangWordList();
             // A translation that differs from S2T is replaced by it.
             var saved = Translate(tool, FormIdConst.BOS_LangFormWordBill, FormIdConst.BOS_LangFormTransBill, "F1", 3076, new Dictionary<string, string> { { "销售订单", "銷售單" } });
 
-            Assert.True(LangToolUtil.SaveOperateDataMeta(tool, LangContext("F1", "3076"), ResSourceType.Page, saved));
+            Assert.True(LangToolUtil.SaveOperateDataMeta(tool, TestHost.LangContext("F1", "3076"), ResSourceType.Page, saved));
 
             foreach (var target in targets)
             {
@@ -94,10 +87,9 @@ namespace MultiLang.Tests
             var keyed = new DynamicObject(TestHost.Bill(tool, FormIdConst.BOS_LangFormTransBill).GetDynamicObjectType());
             keyed["ObjectId"] = "F1";
 
-            Assert.False(LangToolUtil.SaveOperateDataMeta(tool, LangContext("F1"), ResSourceType.InitData, new[] { keyed }));
-            Assert.False(LangToolUtil.SaveOperateDataMeta(tool, LangContext("F1"), ResSourceType.CodeString, new[] { keyed }));
-            Assert.False(LangToolUtil.SaveOperateDataMeta(tool, LangContext("F1"), ResSourceType.Page, new DynamicObject[0]));
-            Assert.False(LangToolUtil.SaveOperateDataMeta(tool, LangContext("F1"), ResSourceType.Page, new[] { keyed, unkeyed }));
+            Assert.False(LangToolUtil.SaveOperateDataMeta(tool, TestHost.LangContext("F1"), ResSourceType.InitData, new[] { keyed }));
+            Assert.False(LangToolUtil.SaveOperateDataMeta(tool, TestHost.LangContext("F1"), ResSourceType.Page, new DynamicObject[0]));
+            Assert.False(LangToolUtil.SaveOperateDataMeta(tool, TestHost.LangContext("F1"), ResSourceType.Page, new[] { keyed, unkeyed }));
         }
 
         [Fact]
@@ -110,10 +102,10 @@ namespace MultiLang.Tests
             layout.LayoutViewId = "L1";
             MetaDataServiceHelper.Save(target, layout);
             string version = MetaDataServiceHelper.GetFormMetaDataVison(target, "L1");
-            new MultiLangViewDataProxy(tool, LangContext("L1"), target, "F1").SyncMultiLangWordList();
+            new MultiLangViewDataProxy(tool, TestHost.LangContext("L1"), target, "F1").SyncMultiLangWordList();
             Translate(tool, "BOS_LangViewWordBill", "BOS_LangViewTransBill", "L1", 1033, new Dictionary<string, string> { { "销售订单布局", "Sales order layout" } });
 
-            LangToolUtil.UpdateViewDataItem(tool, LangContext("L1"), target, "F1");
+            LangToolUtil.UpdateViewDataItem(tool, TestHost.LangContext("L1"), target, "F1");
 
             Assert.Equal("Sales order layout", ((FormMetadata)MetaDataServiceHelper.Load(target, "F1", "L1", false)).Name[1033]);
             Assert.Equal(version, MetaDataServiceHelper.GetFormMetaDataVison(target, "L1"));

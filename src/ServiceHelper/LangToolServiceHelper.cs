@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Kingdee.BOS.Core;
+using Kingdee.BOS.MultiLang.Const;
 using Kingdee.BOS.MultiLang.Core;
 using Kingdee.BOS.MultiLang.Util;
 using Kingdee.BOS.Util;
@@ -18,7 +19,7 @@ namespace Kingdee.BOS.MultiLang.ServiceHelper
         /// <summary>
         /// 表单元数据表
         /// </summary>
-        public const string FormMetadataTable = "T_META_FORM";
+        private const string FormMetadataTable = "T_META_FORM";
 
         /// <summary>
         /// Sets the status of the translations of the given words; XmlAPIReplace names the XML
@@ -58,7 +59,7 @@ namespace Kingdee.BOS.MultiLang.ServiceHelper
         public static List<Context> GetSolutionDbContextsBylId(Context ctx, ResSourceType resType, int modelTypeId, string objectId, int sourceLocaleId, int destLocaleId, bool isForm)
         {
             var rows = Kingdee.BOS.ServiceHelper.DBServiceHelper.ExecuteDynamicObject(ctx,
-                "SELECT FDBID, FDATACENTERNAME FROM T_BAS_RESTEXTTRANFILTER WHERE FSOURCELOCALEID = @sourceLocaleId AND FDESTLOCALEID = @destLocaleId",
+                string.Format("SELECT FDBID, FDATACENTERNAME FROM {0} WHERE FSOURCELOCALEID = @sourceLocaleId AND FDESTLOCALEID = @destLocaleId", DbConst.ResTranSolutionTable),
                 null, null, CommandType.Text,
                 new SqlParam("@sourceLocaleId", DbType.Int32, sourceLocaleId), new SqlParam("@destLocaleId", DbType.Int32, destLocaleId));
             var contexts = new List<Context>();

@@ -44,7 +44,7 @@ namespace Kingdee.BOS.MultiLang.Proxy.CreateLangPkg
         /// <summary>
         /// 顶级分类的输出目录
         /// </summary>
-        public string TopClassToPath { get; set; }
+        public string TopClassToPath { get; private set; }
 
         public abstract string GetTitle();
 
