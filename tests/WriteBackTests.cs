@@ -113,12 +113,12 @@ namespace MultiLang.Tests
         }
 
         [Theory]
-        [InlineData(3076, "為眾人發布軟件着裝裏面説話網絡，共 3 項。")]
-        [InlineData(1028, "為眾人發布軟件著裝裡面說話網絡，共 3 項。")]
-        [InlineData(5124, "爲衆人發布軟件着裝裏面說話網絡，共 3 項。")]
+        [InlineData(3076, "為眾人發布軟件着裝裏面説話網絡，共 3 項。𣈶𣯶")]
+        [InlineData(1028, "為眾人發布軟件著裝裡面說話網絡，共 3 項。𣈶𣯶")]
+        [InlineData(5124, "爲衆人發布軟件着裝裏面說話網絡，共 3 項。𣈶𣯶")]
         public void J4_S2TGivesTheSentenceInTheRegionsTraditionalCharacters(int region, string expected)
         {
-            Assert.Equal(expected, KDTransTool.S2T("为众人发布软件着装里面说话网络，共 3 项。", region));
+            Assert.Equal(expected, KDTransTool.S2T("为众人发布软件着装里面说话网络，共 3 项。暅毶", region));
         }
 
         [Fact]

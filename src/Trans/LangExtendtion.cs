@@ -76,14 +76,15 @@ namespace Kingdee.BOS.MultiLang.Trans
 					string line;
 					while ((line = reader.ReadLine()) != null)
 					{
-						if (line.Length < 2 || line.StartsWith("#"))
+						string[] chars = line.EnumerateRunes().Select(r => r.ToString()).ToArray();
+						if (chars.Length < 2 || line.StartsWith("#"))
 						{
 							continue;
 						}
-						string src = line.Substring(0, 1);
-						lib5124[src] = line.Substring(1, 1);
-						lib3076[src] = line.Length > 2 ? line.Substring(2, 1) : lib5124[src];
-						lib1028[src] = line.Length > 3 ? line.Substring(3, 1) : lib5124[src];
+						string src = chars[0];
+						lib5124[src] = chars[1];
+						lib3076[src] = chars.Length > 2 ? chars[2] : lib5124[src];
+						lib1028[src] = chars.Length > 3 ? chars[3] : lib5124[src];
 					}
 				}
 				_s2tLib3076 = lib3076;
