@@ -97,12 +97,14 @@ namespace MultiLang.Tests
             var failures = new List<string>();
             bool succeeded = false;
 
-            // Base Execute: a result per row; Translate: one per batch, blank text back to A.
+            // Base Execute: a result per row; Translate: one per batch, cleared text back to A, with history.
             CommandExecuteProxy.ExecuteStateCommand(new ApproveCommand(), rows.Take(2).ToList(), tool, () => { }, failures.Add, results.Add);
             Assert.Equal(new[] { "N0", "N1" }, results[0].Select(r => r.PKValue));
-            CommandExecuteProxy.ExecuteStateCommand(new TranslateCommand(), rows.Skip(2).ToList(), tool, () => { }, failures.Add, results.Add);
+            rows[2]["DestValue"] = null;
+            CommandExecuteProxy.ExecuteStateCommand(new TranslateCommand(true, "TranHistory"), rows.Skip(2).ToList(), tool, () => { }, failures.Add, results.Add);
             Assert.True(Assert.Single(results[1]).SuccessStatus);
-            Assert.Equal("A", TestHost.Load(tool, Tran, "FBILLNO = 'N2'").Single()["DocumentStatus"]);
+            var cleared = TestHost.Load(tool, Tran, "FBILLNO = 'N2'").Single();
+            Assert.Equal(new object[] { "A", " --> " }, new[] { cleared["DocumentStatus"], History(cleared).Single()["ModText"] });
             CommandExecuteProxy.ExecuteStateCommand(new ApproveCommand(), rows.Take(2).ToList(), tool, () => succeeded = true, failures.Add, results.Add);
             Assert.False(succeeded);
             Assert.Equal(new[] { false, false }, results[2].Select(r => r.SuccessStatus));

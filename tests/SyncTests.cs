@@ -214,6 +214,10 @@ namespace MultiLang.Tests
             Assert.Equal(new[] { before.Count, before["布局字段"]["Id"], before["客户"]["Id"] }, new[] { after.Count, after["布局备注"]["Id"], after["客户"]["Id"] });
             var entry = proxy.GetTranslatedWords("L1", "2052", "1033").Single();
             Assert.Equal(new object[] { "客户", "Customer", after["客户"]["Id"], "B" }, new[] { entry["SourceValue"], entry["DestValue"], entry["SourceEntryId"], entry["DocumentStatus"] });
+
+            // A failing translation table reaches the caller.
+            DBServiceHelper.Execute(tool, "DROP TABLE t_bas_resviewwordstran", null);
+            Assert.ThrowsAny<System.Exception>(() => proxy.SyncMultiLangWordList(autotranslate: true));
         }
 
         private static AbstractBusinessMetadata XmlData(int modelTypeId, string id, string name)
@@ -262,6 +266,10 @@ namespace MultiLang.Tests
             var item = proxy.GetMetaDataMultiLangTransItems(out bool needBuildWords, true).Values.Single();
             Assert.Equal(new object[] { false, entry["SourceEntryId"], "B" }, new[] { needBuildWords, (long)item.WordPK, item.DocumentStatus });
             Assert.Empty(new MultiLangXmlProxy(tool, TestHost.LangContext("R1"), target, 760).GetTranslatedWords("R1", "2052", "1033"));
+
+            // A failing translation table reaches the caller.
+            DBServiceHelper.Execute(tool, "DROP TABLE t_bas_resxmldatawordstran", null);
+            Assert.ThrowsAny<System.Exception>(() => proxy.SyncMultiLangWordList(true, true, true));
         }
 
         [Fact]

@@ -653,10 +653,9 @@ namespace Kingdee.BOS.MultiLang.Proxy
                 // loop.
                 if (InvalidateDeleteWordOpen)
                 {
-                    // ContainsKey uses the dictionary's default comparer, which is case-sensitive.
-                    // The earlier row matching ignores case, so an id that differs only in case is
-                    // counted as deleted here.
-                    var dels = translateDatas.Where(w => !_MultiLangWordTransList.ContainsKey(w["fwordid"].ToString())).Select(s => Convert.ToInt32(s["id"])).ToList();
+                    // Like the earlier row matching, this ignores case, so an id that differs only
+                    // in case is not counted as deleted.
+                    var dels = translateDatas.Where(w => !_MultiLangWordTransList.Keys.Any(k => StringUtils.EqualsIgnoreCase(k, w["fwordid"].ToString()))).Select(s => Convert.ToInt32(s["id"])).ToList();
                     if (!ListUtils.IsEmpty(dels))
                     {
                         LangToolServiceHelper.UpdateWordItemStatus(CTX, ResSourceType.WordList, dels, 'B', true);

@@ -150,7 +150,7 @@ namespace Kingdee.BOS.MultiLang.Proxy
             }
             catch
             {
-
+                throw;
             }
         }
 

@@ -204,6 +204,7 @@ namespace Kingdee.BOS.MultiLang.Proxy
                     }
                     catch 
                     {
+                        throw;
                     }
                     if (updateTransStatus)
                     {

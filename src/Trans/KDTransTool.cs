@@ -37,18 +37,19 @@ namespace Kingdee.BOS.MultiLang.Trans
 		/// </summary>
 		public static void InitInstance(Dictionary<string, string> dbS2TLib, int TCode = 3076)
 		{
-			_s2tLib3076 = new Dictionary<string, string>();
+			Dictionary<string, string> s2tLib3076 = new Dictionary<string, string>();
 			foreach (KeyValuePair<string, string> item in LangExtendtion.S2TLib3076)
 			{
-				_s2tLib3076.Add(item.Key, item.Value);
+				s2tLib3076.Add(item.Key, item.Value);
 			}
 			if (!Kingdee.BOS.Util.ListUtils.IsEmpty(dbS2TLib))
 			{
 				foreach (KeyValuePair<string, string> item2 in dbS2TLib)
 				{
-					_s2tLib3076[item2.Key] = item2.Value;
+					s2tLib3076[item2.Key] = item2.Value;
 				}
 			}
+			_s2tLib3076 = s2tLib3076;
 		}
 
 		/// <summary>

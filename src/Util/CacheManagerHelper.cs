@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using Kingdee.BOS;
 using Kingdee.BOS.Cache;
 using Kingdee.BOS.Core.Metadata;
@@ -10,19 +11,15 @@ namespace Kingdee.BOS.MultiLang.Util
 	{
 		private const string _cacheKey = "Kingdee.BOS.MultiLang.Util.CacheManagerHelper.LoadMetaDataFromCache";
 
-		private static IKCacheManager _kcmgr;
+		private static readonly ConcurrentDictionary<string, IKCacheManager> _kcmgrs = new ConcurrentDictionary<string, IKCacheManager>();
 
 		/// <summary>
-		/// The manager is created once from the first caller's area cache key and reused for every
-		/// later context.
+		/// A manager is created once for each area cache key and reused for later contexts of that
+		/// area.
 		/// </summary>
 		private static IKCacheManager GetCacheManager(Context ctx)
 		{
-			if (_kcmgr == null)
-			{
-				_kcmgr = KCacheManagerFactory.Instance.GetCacheManager("Kingdee.BOS.MultiLang.Util.CacheManagerHelper.LoadMetaDataFromCache", ctx.GetAreaCacheKey());
-			}
-			return _kcmgr;
+			return _kcmgrs.GetOrAdd(ctx.GetAreaCacheKey(), area => KCacheManagerFactory.Instance.GetCacheManager("Kingdee.BOS.MultiLang.Util.CacheManagerHelper.LoadMetaDataFromCache", area));
 		}
 
 		public static FormMetadata GetFormMetaData(Context ctx, string formID)

@@ -366,8 +366,7 @@ namespace Kingdee.BOS.MultiLang.Util
 
         /// <summary>
         /// Runs the action under the user's locale as the thread culture when it differs, then
-        /// restores the earlier culture. The restore is not in a finally block, so an exception
-        /// from the action leaves the user culture in place.
+        /// restores the earlier culture, also when the action throws.
         /// </summary>
         public static void DoContextAction(Context ctx, Action action)
         {
@@ -377,13 +376,19 @@ namespace Kingdee.BOS.MultiLang.Util
                 cultureInfo = Thread.CurrentThread.CurrentCulture;
                 Thread.CurrentThread.CurrentCulture = new CultureInfo(ctx.UserLocale.LCID);
             }
-            if (action != null)
+            try
             {
-                action.Invoke();
+                if (action != null)
+                {
+                    action.Invoke();
+                }
             }
-            if (cultureInfo != null)
+            finally
             {
-                Thread.CurrentThread.CurrentCulture = cultureInfo;
+                if (cultureInfo != null)
+                {
+                    Thread.CurrentThread.CurrentCulture = cultureInfo;
+                }
             }
         }
 

@@ -65,9 +65,9 @@ namespace Kingdee.BOS.MultiLang.Command.StateConvertCommand
             DynamicObject newHistory = new DynamicObject(historyColl.DynamicCollectionItemPropertyType);
             newHistory["ModDate"] = DateTime.Now;
             newHistory["ModUserId_Id"] = ctx.UserId;
-            // History text is " --> " plus the new translation, e.g. " --> Save". A null DestValue
-            // would throw here.
-            newHistory["ModText"] = @" --> " + data["DestValue"].ToString();
+            // History text is " --> " plus the new translation, e.g. " --> Save"; a cleared one
+            // gives " --> ".
+            newHistory["ModText"] = @" --> " + LangToolUtil.ToSafeString(data["DestValue"]);
 
             historyColl.Add(newHistory);
         }
