@@ -40,9 +40,9 @@ namespace Kingdee.BOS.MultiLang.Util
         public static void InitFilterFieldList(this IDynamicFormView filterView, LayoutInfo layoutInfo, List<Field> fields)
         {
             ICommonFilterModelService iModelService = (ICommonFilterModelService)filterView.Model;
-            foreach (Field field2 in fields)
+            foreach (Field field in fields)
             {
-                string key = field2.Key;
+                string key = field.Key;
                 if (!iModelService.FilterObject.GetAllFieldNames().Exists((string f) => f.Equals(key, StringComparison.OrdinalIgnoreCase)))
                 {
                     FieldAppearance appearance = layoutInfo.GetFieldAppearance(key);
@@ -53,22 +53,22 @@ namespace Kingdee.BOS.MultiLang.Util
                             FilterField filterField;
                             // Lookup fields filter on the source display name as text, so their
                             // storage type is forced to varchar whatever the field's own type is.
-                            if (field2 is ILookUpField)
+                            if (field is ILookUpField)
                             {
                                 filterField = new FilterLookUpField();
-                                ((FilterLookUpField)filterField).LookUpField = (ILookUpField)field2;
-                                ((FilterLookUpField)filterField).SrcFieldName = ((ILookUpField)field2).SrcDisplayFieldName;
+                                ((FilterLookUpField)filterField).LookUpField = (ILookUpField)field;
+                                ((FilterLookUpField)filterField).SrcFieldName = ((ILookUpField)field).SrcDisplayFieldName;
                                 filterField.FieldType = SqlStorageType.Sqlvarchar;
                             }
                             else
                             {
                                 filterField = new FilterField();
-                                filterField.FieldType = (SqlStorageType)field2.FieldType;
+                                filterField.FieldType = (SqlStorageType)field.FieldType;
                             }
-                            filterField.Key = field2.Key;
-                            filterField.Caption = field2.Name;
-                            filterField.FieldName = field2.FieldName;
-                            filterField.EntityKey = field2.EntityKey;
+                            filterField.Key = field.Key;
+                            filterField.Caption = field.Name;
+                            filterField.FieldName = field.FieldName;
+                            filterField.EntityKey = field.EntityKey;
                             filterField.CompareGroupID = appearance.Field.ConditionType;
                             filterField.Editor = appearance.CreateFilterEditorControl();
                             iModelService.FilterObject.AddField(filterField);
@@ -76,17 +76,17 @@ namespace Kingdee.BOS.MultiLang.Util
                         if (appearance.IsSortVisible())
                         {
                             SortField sortField = new SortField();
-                            sortField.Caption = field2.Name;
-                            sortField.FieldName = field2.Key;
+                            sortField.Caption = field.Name;
+                            sortField.FieldName = field.Key;
                             sortField.EntityKey = appearance.EntityKey;
                             iModelService.SortObject.AddField(sortField);
                         }
                         if (appearance.IsListVisible())
                         {
                             ColumnField columnField = new ColumnField();
-                            columnField.Caption = field2.Name;
-                            columnField.Key = field2.Key;
-                            columnField.FieldName = field2.FieldName;
+                            columnField.Caption = field.Name;
+                            columnField.Key = field.Key;
+                            columnField.FieldName = field.FieldName;
                             columnField.EntityKey = appearance.EntityKey;
                             columnField.Visible = appearance.IsDefaultVisible();
                             columnField.DefaultVisible = appearance.IsDefaultVisible();
@@ -116,10 +116,10 @@ namespace Kingdee.BOS.MultiLang.Util
                 StringBuilder stringBuilder = new StringBuilder();
                 for (int i = 0; i < entities.Count; i++)
                 {
-                    Entity entity1 = filterView.ParentFormView.BillBusinessInfo.GetEntity(entities[i]);
-                    if (entity1 != null)
+                    Entity entity = filterView.ParentFormView.BillBusinessInfo.GetEntity(entities[i]);
+                    if (entity != null)
                     {
-                        LangToolUtil.InitFilterFieldList(filterView, filterView.ParentFormView.LayoutInfo, entity1.Fields);
+                        LangToolUtil.InitFilterFieldList(filterView, filterView.ParentFormView.LayoutInfo, entity.Fields);
                     }
                     // The key is appended even when the entity is not found, so unknown keys still
                     // appear in the selection string.
@@ -138,9 +138,9 @@ namespace Kingdee.BOS.MultiLang.Util
             }
             else
             {
-                foreach (Entity entity2 in filterView.ParentFormView.BillBusinessInfo.Entrys)
+                foreach (Entity entity in filterView.ParentFormView.BillBusinessInfo.Entrys)
                 {
-                    LangToolUtil.InitFilterFieldList(filterView, filterView.ParentFormView.LayoutInfo, entity2.Fields);
+                    LangToolUtil.InitFilterFieldList(filterView, filterView.ParentFormView.LayoutInfo, entity.Fields);
                 }
             }
         }
@@ -156,8 +156,7 @@ namespace Kingdee.BOS.MultiLang.Util
                 userId = ctx.UserId;
             }
             FormMetadata formMetaData = CacheManagerHelper.GetFormMetaData(ctx, "SEC_User");
-            DynamicObject result = BusinessDataServiceHelper.LoadSingle(ctx, userId, formMetaData.BusinessInfo.GetDynamicObjectType(), null);
-            return result;
+            return BusinessDataServiceHelper.LoadSingle(ctx, userId, formMetaData.BusinessInfo.GetDynamicObjectType(), null);
         }
 
         /// <summary>
@@ -170,40 +169,40 @@ namespace Kingdee.BOS.MultiLang.Util
         {
             List<DynamicObject> models = new List<DynamicObject>();
             List<int> result = new List<int>();
-            foreach (DynamicObject dynamicObject in modifyData)
+            foreach (DynamicObject modifiedRow in modifyData)
             {
                 // Index into entryDataObject for the current pass. It restarts for each modified
                 // row, so one entry index can appear in the result more than once when two
                 // modified rows share a SourceValue.
-                int num = 0;
-                foreach (DynamicObject dynamicObject2 in (IEnumerable<DynamicObject>)entryDataObject)
+                int entryIndex = 0;
+                foreach (DynamicObject entry in entryDataObject)
                 {
                     // Values are compared with ToString, so a null SourceValue, Id, DocumentStatus
                     // or InvalideStatus throws here instead of being skipped.
-                    if (dynamicObject2["SourceValue"].ToString() == dynamicObject["SourceValue"].ToString() && dynamicObject2["Id"].ToString() != dynamicObject["Id"].ToString() && dynamicObject2["DocumentStatus"].ToString() != "C" && dynamicObject2["InvalideStatus"].ToString() == "A")
+                    if (entry["SourceValue"].ToString() == modifiedRow["SourceValue"].ToString() && entry["Id"].ToString() != modifiedRow["Id"].ToString() && entry["DocumentStatus"].ToString() != "C" && entry["InvalideStatus"].ToString() == "A")
                     {
-                        dynamicObject2["DestValue"] = dynamicObject["DestValue"].ToString();
+                        entry["DestValue"] = modifiedRow["DestValue"].ToString();
                         // Status "B" marks the entry as translated but not yet past "C".
                         // BatchCancelTran only reverts rows in this state.
-                        dynamicObject2["DocumentStatus"] = "B";
-                        dynamicObject2["ModifierId_Id"] = ctx.UserId;
-                        dynamicObject2["ModifierId"] = LangToolUtil.GetUserData(ctx, ctx.UserId);
-                        dynamicObject2["ModifyDate"] = DateTime.Now;
+                        entry["DocumentStatus"] = "B";
+                        entry["ModifierId_Id"] = ctx.UserId;
+                        entry["ModifierId"] = LangToolUtil.GetUserData(ctx, ctx.UserId);
+                        entry["ModifyDate"] = DateTime.Now;
                         // The history entry is read from the matched row under the caller-supplied
                         // key, so each changed row keeps its own change log.
-                        DynamicObjectCollection dynamicObjectCollection = (DynamicObjectCollection)dynamicObject2[histroyEntityKey];
-                        DynamicObject dynamicObject3 = new DynamicObject(dynamicObjectCollection.DynamicCollectionItemPropertyType);
-                        dynamicObject3["ModDate"] = DateTime.Now;
-                        dynamicObject3["ModUserId_Id"] = ctx.UserId;
-                        dynamicObject3["ModUserId"] = LangToolUtil.GetUserData(ctx, ctx.UserId);
+                        DynamicObjectCollection historyRows = (DynamicObjectCollection)entry[histroyEntityKey];
+                        DynamicObject history = new DynamicObject(historyRows.DynamicCollectionItemPropertyType);
+                        history["ModDate"] = DateTime.Now;
+                        history["ModUserId_Id"] = ctx.UserId;
+                        history["ModUserId"] = LangToolUtil.GetUserData(ctx, ctx.UserId);
                         // The history records only the new text. The previous DestValue is
                         // overwritten above and is not kept.
-                        dynamicObject3["ModText"] = " --> " + dynamicObject["DestValue"].ToString();
-                        dynamicObjectCollection.Add(dynamicObject3);
-                        models.Add(dynamicObject2);
-                        result.Add(num);
+                        history["ModText"] = " --> " + modifiedRow["DestValue"].ToString();
+                        historyRows.Add(history);
+                        models.Add(entry);
+                        result.Add(entryIndex);
                     }
-                    num++;
+                    entryIndex++;
                 }
             }
             // All matched rows are saved in one call. When nothing matched, no save is made at
@@ -223,11 +222,11 @@ namespace Kingdee.BOS.MultiLang.Util
         public static void BatchCancelTran(Context ctx, BusinessInfo businessInfo, DynamicObject data, DynamicObjectCollection entryDataObject, string histroyEntityKey)
         {
             List<DynamicObject> models = new List<DynamicObject>();
-            List<DynamicObject> list = (from tranData in entryDataObject
+            List<DynamicObject> resetRows = (from tranData in entryDataObject
                                         where tranData["SourceValue"].ToString() == data["SourceValue"].ToString() && tranData["Id"].ToString() != data["Id"].ToString() && tranData["DocumentStatus"].ToString() == "B" && tranData["InvalideStatus"].ToString() == "A"
                                         orderby tranData["BillNo"]
-                                        select tranData).ToList<DynamicObject>();
-            foreach (DynamicObject dynamicObject in list)
+                                        select tranData).ToList();
+            foreach (DynamicObject dynamicObject in resetRows)
             {
                 dynamicObject["DestValue"] = "";
                 dynamicObject["DocumentStatus"] = "A";
@@ -238,19 +237,19 @@ namespace Kingdee.BOS.MultiLang.Util
                 dynamicObject["ApproveDate"] = null;
                 dynamicObject["InvaliderId_Id"] = "0";
                 dynamicObject["InvalideDate"] = null;
-                DynamicObjectCollection dynamicObjectCollection = (DynamicObjectCollection)dynamicObject[histroyEntityKey];
-                DynamicObject dynamicObject2 = new DynamicObject(dynamicObjectCollection.DynamicCollectionItemPropertyType);
-                dynamicObject2["ModDate"] = DateTime.Now;
-                dynamicObject2["ModUserId_Id"] = ctx.UserId;
-                dynamicObject2["ModUserId"] = LangToolUtil.GetUserData(ctx, ctx.UserId);
-                dynamicObject2["ModText"] = ResManager.LoadKDString("取消翻译!", "002439030013945", SubSystemType.BOS, new object[0]);
-                dynamicObjectCollection.Add(dynamicObject2);
+                DynamicObjectCollection historyRows = (DynamicObjectCollection)dynamicObject[histroyEntityKey];
+                DynamicObject history = new DynamicObject(historyRows.DynamicCollectionItemPropertyType);
+                history["ModDate"] = DateTime.Now;
+                history["ModUserId_Id"] = ctx.UserId;
+                history["ModUserId"] = LangToolUtil.GetUserData(ctx, ctx.UserId);
+                history["ModText"] = ResManager.LoadKDString("取消翻译!", "002439030013945", SubSystemType.BOS);
+                historyRows.Add(history);
                 models.Add(dynamicObject);
             }
             // Each row is saved in its own call, so a failure partway leaves earlier rows saved.
-            foreach (DynamicObject dynamicObject3 in models)
+            foreach (DynamicObject model in models)
             {
-                BusinessDataServiceHelper.Save(ctx, businessInfo, dynamicObject3, null, "");
+                BusinessDataServiceHelper.Save(ctx, businessInfo, model, null, "");
             }
         }
 
@@ -277,12 +276,12 @@ namespace Kingdee.BOS.MultiLang.Util
         /// </summary>
         public static Dictionary<int, string> GetModelTypeTables()
         {
-            Dictionary<int, string> dictionary = new Dictionary<int, string>();
-            dictionary.Add(790, "T_META_CONVERTRULE");
-            dictionary.Add(770, "T_BF_PROCDEF");
-            dictionary.Add(780, "T_BF_WRITEBACKRULE");
-            dictionary.Add(760, "T_BF_DEFVERSION");
-            return dictionary;
+            Dictionary<int, string> modelTypeTables = new Dictionary<int, string>();
+            modelTypeTables.Add(790, "T_META_CONVERTRULE");
+            modelTypeTables.Add(770, "T_BF_PROCDEF");
+            modelTypeTables.Add(780, "T_BF_WRITEBACKRULE");
+            modelTypeTables.Add(760, "T_BF_DEFVERSION");
+            return modelTypeTables;
         }
 
         public static Dictionary<ResSourceType, string> GetResSourceTypeFormIdDictionary()
@@ -312,8 +311,8 @@ namespace Kingdee.BOS.MultiLang.Util
         /// </summary>
         public static Dictionary<string, DynamicObject> SyncCurSelectRow(IDynamicFormView view, string entrykey, AbstractDynamicObjectFilter filter, string propertykey = "SourceEntryId")
         {
-            Dictionary<string, DynamicObject> dictionary = new Dictionary<string, DynamicObject>();
-            List<DynamicObject> list = new List<DynamicObject>();
+            Dictionary<string, DynamicObject> changedRows = new Dictionary<string, DynamicObject>();
+            List<DynamicObject> selectedRows = new List<DynamicObject>();
             Entity entity = view.BusinessInfo.GetEntity(entrykey);
             int entryRowCount = view.Model.GetEntryRowCount(entity.Key);
             if (entryRowCount > 0)
@@ -324,44 +323,44 @@ namespace Kingdee.BOS.MultiLang.Util
                     DynamicObject entityDataObject = view.Model.GetEntityDataObject(entity, row);
                     if (filter.Filter(entityDataObject))
                     {
-                        list.Add(entityDataObject);
+                        selectedRows.Add(entityDataObject);
                     }
                 }
             }
-            if (list.Count != 1)
+            if (selectedRows.Count != 1)
             {
                 view.ShowMessage("请选择或只允许选一行分录！", MessageBoxType.Notice);
-                return dictionary;
+                return changedRows;
             }
-            DynamicObject dynamicObject = list.First<DynamicObject>();
-            string sourceValue = dynamicObject["SourceValue"].ToString();
-            string text = dynamicObject["DestValue"].ToString();
-            int num = 0;
+            DynamicObject selectedRow = selectedRows.First();
+            string sourceValue = selectedRow["SourceValue"].ToString();
+            string destValue = selectedRow["DestValue"].ToString();
+            int syncCount = 0;
             for (int i = 0; i < entryRowCount; i++)
             {
-                DynamicObject entityDataObject2 = view.Model.GetEntityDataObject(entity, i);
+                DynamicObject rowData = view.Model.GetEntityDataObject(entity, i);
                 // Rows that already hold the same DestValue, ignoring case, are left alone and not
                 // counted.
-                if (!object.Equals(dynamicObject, entityDataObject2) && StringUtils.EqualsIgnoreCase(sourceValue, entityDataObject2["SourceValue"].ToString()) && !StringUtils.EqualsIgnoreCase(text, entityDataObject2["DestValue"].ToString()))
+                if (!object.Equals(selectedRow, rowData) && StringUtils.EqualsIgnoreCase(sourceValue, rowData["SourceValue"].ToString()) && !StringUtils.EqualsIgnoreCase(destValue, rowData["DestValue"].ToString()))
                 {
-                    view.Model.SetValue("FDestValue", text, i);
+                    view.Model.SetValue("FDestValue", destValue, i);
                     // If two rows share the same propertykey value, the later row replaces the
                     // earlier one in the dictionary, so it can hold fewer entries than the count
                     // shown in the message.
-                    dictionary[entityDataObject2[propertykey].ToString()] = entityDataObject2;
-                    num++;
+                    changedRows[rowData[propertykey].ToString()] = rowData;
+                    syncCount++;
                 }
             }
-            if (num > 0)
+            if (syncCount > 0)
             {
                 view.UpdateView(entrykey);
-                view.ShowMessage(string.Format("同步了{0}行词条的目标语言，确定后请保存！", num), MessageBoxType.Notice);
+                view.ShowMessage(string.Format("同步了{0}行词条的目标语言，确定后请保存！", syncCount), MessageBoxType.Notice);
             }
             else
             {
                 view.ShowMessage("未找到需要同步的词条！", MessageBoxType.Notice);
             }
-            return dictionary;
+            return changedRows;
         }
 
         /// <summary>
@@ -411,9 +410,7 @@ namespace Kingdee.BOS.MultiLang.Util
                 LangToolUtil.AddLanguageToContext(context, destLocaleId);
             }
             MultiLangMetaDataProxy multiLangMetaDataProxy = new MultiLangMetaDataProxy(mlCtx, langToolCtx, context);
-            bool flag;
-            // The returned flag is not used here.
-            Dictionary<string, MetaDataMultiLangTransItem> items = multiLangMetaDataProxy.GetMetaDataMultiLangTransItems(out flag, true, null);
+            Dictionary<string, MetaDataMultiLangTransItem> items = multiLangMetaDataProxy.GetMetaDataMultiLangTransItems(out _, true, null);
             FormMetadata toTranslateMetaData = multiLangMetaDataProxy.GetToTranslateMetaData();
             LangToolUtil.UpdateMetadataItems(items, toTranslateMetaData, sourceLocaleId, destLocaleId);
             multiLangMetaDataProxy.SaveTranslatedMetaData();
@@ -433,8 +430,7 @@ namespace Kingdee.BOS.MultiLang.Util
                 LangToolUtil.AddLanguageToContext(context, destLocaleId);
             }
             MultiLangXmlProxy multiLangXmlProxy = new MultiLangXmlProxy(mlCtx, langToolCtx, context, modeltypeid);
-            bool flag;
-            Dictionary<string, MetaDataMultiLangTransItem> items = multiLangXmlProxy.GetMetaDataMultiLangTransItems(out flag, true, null);
+            Dictionary<string, MetaDataMultiLangTransItem> items = multiLangXmlProxy.GetMetaDataMultiLangTransItems(out _, true, null);
             AbstractBusinessMetadata toTranslateMetaData = multiLangXmlProxy.GetToTranslateMetaData();
             LangToolUtil.UpdateMetadataItems(items, toTranslateMetaData, sourceLocaleId, destLocaleId);
             multiLangXmlProxy.SaveTranslatedMetaData();
@@ -454,8 +450,7 @@ namespace Kingdee.BOS.MultiLang.Util
                 LangToolUtil.AddLanguageToContext(context, destLocaleId);
             }
             MultiLangViewDataProxy multiLangViewDataProxy = new MultiLangViewDataProxy(mlCtx, langToolCtx, context, dependencyObjectId);
-            bool flag;
-            Dictionary<string, MetaDataMultiLangTransItem> items = multiLangViewDataProxy.GetMetaDataMultiLangTransItems(out flag, true, null);
+            Dictionary<string, MetaDataMultiLangTransItem> items = multiLangViewDataProxy.GetMetaDataMultiLangTransItems(out _, true, null);
             FormMetadata toTranslateMetaData = multiLangViewDataProxy.GetToTranslateMetaData();
             LangToolUtil.UpdateMetadataItems(items, toTranslateMetaData, sourceLocaleId, destLocaleId);
             multiLangViewDataProxy.SaveTranslatedMetaData();
@@ -525,45 +520,45 @@ namespace Kingdee.BOS.MultiLang.Util
             {
                 return false;
             }
-            List<string> list = new List<string>();
+            List<string> objectIds = new List<string>();
             foreach (DynamicObject dynamicObject in curSaveDatas)
             {
-                string text = dynamicObject["ObjectId"].ToString();
+                string objectId = dynamicObject["ObjectId"].ToString();
                 // Each object is processed once. For Xml, only the first row of each object
                 // decides the model type through its SourceEntryId.
-                if (!list.Contains(text))
+                if (!objectIds.Contains(objectId))
                 {
-                    list.Add(text);
+                    objectIds.Add(objectId);
                     LangToolContext langToolContext = new LangToolContext
                     {
-                        FormID = text,
+                        FormID = objectId,
                         SourceLocaleID = langContext.SourceLocaleID,
                         DestLocaleID = langContext.DestLocaleID
                     };
                     if (resSourceType == ResSourceType.Page)
                     {
-                        foreach (Context context2 in LangToolServiceHelper.GetSolutionDbContextsBylId(context, resSourceType, 0, text, int.Parse(langToolContext.SourceLocaleID), int.Parse(langToolContext.DestLocaleID), true))
+                        foreach (Context solutionCtx in LangToolServiceHelper.GetSolutionDbContextsBylId(context, resSourceType, 0, objectId, int.Parse(langToolContext.SourceLocaleID), int.Parse(langToolContext.DestLocaleID), true))
                         {
                             // The destination language is added to the solution context before the
                             // update, which changes the context returned by the service.
-                            AddLanguageToContext(context2, int.Parse(langToolContext.DestLocaleID));
-                            UpdateMetaDataItem(context, langToolContext, context2);
+                            AddLanguageToContext(solutionCtx, int.Parse(langToolContext.DestLocaleID));
+                            UpdateMetaDataItem(context, langToolContext, solutionCtx);
                         }
                     }
                     else if (resSourceType == ResSourceType.Xml)
                     {
                         FormMetadata formMetadata = (FormMetadata)MetaDataServiceHelper.Load(context, "BOS_LangXmlWordBill", true);
-                        DynamicObject dynamicObject2 = BusinessDataServiceHelper.LoadSingle(context, dynamicObject["SourceEntryId"], formMetadata.BusinessInfo.GetDynamicObjectType(), null);
+                        DynamicObject wordData = BusinessDataServiceHelper.LoadSingle(context, dynamicObject["SourceEntryId"], formMetadata.BusinessInfo.GetDynamicObjectType(), null);
                         int modeltypeid;
                         // Rows whose word record has no model type, or whose value is not a
                         // positive integer, are skipped without error while the method still
                         // returns true.
-                        if (dynamicObject2.DynamicObjectType.Properties.ContainsKey("ModelTypeId") && int.TryParse(dynamicObject2["ModelTypeId"].ToString(), out modeltypeid) && modeltypeid > 0)
+                        if (wordData.DynamicObjectType.Properties.ContainsKey("ModelTypeId") && int.TryParse(wordData["ModelTypeId"].ToString(), out modeltypeid) && modeltypeid > 0)
                         {
-                            foreach (Context context3 in LangToolServiceHelper.GetSolutionDbContextsBylId(context, resSourceType, modeltypeid, text, int.Parse(langToolContext.SourceLocaleID), int.Parse(langToolContext.DestLocaleID), false))
+                            foreach (Context solutionCtx in LangToolServiceHelper.GetSolutionDbContextsBylId(context, resSourceType, modeltypeid, objectId, int.Parse(langToolContext.SourceLocaleID), int.Parse(langToolContext.DestLocaleID), false))
                             {
-                                AddLanguageToContext(context3, int.Parse(langToolContext.DestLocaleID));
-                                UpdateXmlDataItem(context, langToolContext, context3, modeltypeid);
+                                AddLanguageToContext(solutionCtx, int.Parse(langToolContext.DestLocaleID));
+                                UpdateXmlDataItem(context, langToolContext, solutionCtx, modeltypeid);
                             }
                         }
                     }
@@ -591,28 +586,28 @@ namespace Kingdee.BOS.MultiLang.Util
         /// </summary>
         public static Enu_MetaObjTransStatus GetTranslatedStatus(List<MetaDataMultiLangTransItem> items, bool checkWordPk = true)
         {
-            Enu_MetaObjTransStatus enu_MetaObjTransStatus = Enu_MetaObjTransStatus.sfyz;
-            foreach (MetaDataMultiLangTransItem metaDataMultiLangTransItem in items)
+            Enu_MetaObjTransStatus status = Enu_MetaObjTransStatus.sfyz;
+            foreach (MetaDataMultiLangTransItem item in items)
             {
-                if (checkWordPk || metaDataMultiLangTransItem.WordPK != 0)
+                if (checkWordPk || item.WordPK != 0)
                 {
-                    if (metaDataMultiLangTransItem.WordPK == 0)
+                    if (item.WordPK == 0)
                     {
-                        enu_MetaObjTransStatus = Enu_MetaObjTransStatus.xz;
+                        status = Enu_MetaObjTransStatus.xz;
                         break;
                     }
                     // A valid item (InValidStatus "A") counts as untranslated if it is still in
                     // status "A", has no DestValue, or its source text differs, ignoring case,
                     // from the source text it was translated from. Items that are not valid never
                     // change the result.
-                    if (metaDataMultiLangTransItem.InValidStatus.ToString() == "A" && (metaDataMultiLangTransItem.DocumentStatus.ToString() == "A" || ObjectUtils.IsNullOrEmpty(metaDataMultiLangTransItem.DestValue) || !StringUtils.EqualsIgnoreCase(metaDataMultiLangTransItem.SourceValue, metaDataMultiLangTransItem.TranSourceValue)))
+                    if (item.InValidStatus.ToString() == "A" && (item.DocumentStatus.ToString() == "A" || ObjectUtils.IsNullOrEmpty(item.DestValue) || !StringUtils.EqualsIgnoreCase(item.SourceValue, item.TranSourceValue)))
                     {
-                        enu_MetaObjTransStatus = Enu_MetaObjTransStatus.xz;
+                        status = Enu_MetaObjTransStatus.xz;
                         break;
                     }
                 }
             }
-            return enu_MetaObjTransStatus;
+            return status;
         }
 
         /// <summary>
