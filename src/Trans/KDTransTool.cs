@@ -4,7 +4,7 @@ namespace Kingdee.BOS.MultiLang.Trans
 {
 	public static class KDTransTool
 	{
-		private static object obj = 1;
+		private static object lockObject = 1;
 
 		private static Dictionary<string, string> _s2tLib3076;
 
@@ -18,7 +18,7 @@ namespace Kingdee.BOS.MultiLang.Trans
 			{
 				if (_s2tLib3076 == null)
 				{
-					lock (obj)
+					lock (lockObject)
 					{
 						if (_s2tLib3076 == null)
 						{
@@ -44,9 +44,9 @@ namespace Kingdee.BOS.MultiLang.Trans
 			}
 			if (!Kingdee.BOS.Util.ListUtils.IsEmpty(dbS2TLib))
 			{
-				foreach (KeyValuePair<string, string> item2 in dbS2TLib)
+				foreach (KeyValuePair<string, string> item in dbS2TLib)
 				{
-					s2tLib3076[item2.Key] = item2.Value;
+					s2tLib3076[item.Key] = item.Value;
 				}
 			}
 			_s2tLib3076 = s2tLib3076;
@@ -68,20 +68,20 @@ namespace Kingdee.BOS.MultiLang.Trans
 		/// </summary>
 		public static string S2T(this string s, int TCode = 3076)
 		{
-			Dictionary<string, string> dictionary = null;
+			Dictionary<string, string> lib = null;
 			switch (TCode)
 			{
 			case 1028:
-				dictionary = LangExtendtion.S2TLib1028;
+				lib = LangExtendtion.S2TLib1028;
 				break;
 			case 5124:
-				dictionary = LangExtendtion.S2TLib5124;
+				lib = LangExtendtion.S2TLib5124;
 				break;
 			default:
-				dictionary = S2TLib3076;
+				lib = S2TLib3076;
 				break;
 			}
-			return LangExtendtion.Trans(s, dictionary);
+			return LangExtendtion.Trans(s, lib);
 		}
 
 		public static string GetModelTypeIdsFilter()

@@ -7,7 +7,7 @@ namespace Kingdee.BOS.MultiLang.Trans
 {
 	public static class LangExtendtion
 	{
-		private static readonly object obj = 1;
+		private static readonly object lockObject = 1;
 
 		private static Dictionary<string, string> _s2tLib3076;
 
@@ -62,7 +62,7 @@ namespace Kingdee.BOS.MultiLang.Trans
 			{
 				return;
 			}
-			lock (obj)
+			lock (lockObject)
 			{
 				if (_s2tLib5124 != null)
 				{

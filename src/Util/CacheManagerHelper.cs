@@ -19,7 +19,7 @@ namespace Kingdee.BOS.MultiLang.Util
 		/// </summary>
 		private static IKCacheManager GetCacheManager(Context ctx)
 		{
-			return _kcmgrs.GetOrAdd(ctx.GetAreaCacheKey(), area => KCacheManagerFactory.Instance.GetCacheManager("Kingdee.BOS.MultiLang.Util.CacheManagerHelper.LoadMetaDataFromCache", area));
+			return _kcmgrs.GetOrAdd(ctx.GetAreaCacheKey(), area => KCacheManagerFactory.Instance.GetCacheManager(_cacheKey, area));
 		}
 
 		public static FormMetadata GetFormMetaData(Context ctx, string formID)
@@ -27,10 +27,10 @@ namespace Kingdee.BOS.MultiLang.Util
 			IKCacheManager cacheManager = GetCacheManager(ctx);
 			// A cached entry is used only if its Version still matches the current metadata
 			// version; otherwise it is reloaded and replaces the cached entry.
-			object obj = cacheManager.Get(formID);
-			if (obj != null && obj is FormMetadata)
+			object cached = cacheManager.Get(formID);
+			if (cached != null && cached is FormMetadata)
 			{
-				FormMetadata formMetadata = obj as FormMetadata;
+				FormMetadata formMetadata = cached as FormMetadata;
 				string formMetaDataVison = MetaDataServiceHelper.GetFormMetaDataVison(ctx, formID);
 				if (formMetaDataVison == formMetadata.Version)
 				{

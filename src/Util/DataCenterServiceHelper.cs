@@ -16,14 +16,14 @@ namespace Kingdee.BOS.MultiLang.Util
 		/// </summary>
 		public static List<DataCenter> GetAllDataCenterList(string ServerUrl)
 		{
-			Dictionary<string, DataCenter> dictionary = new Dictionary<string, DataCenter>();
-			Context.DataBaseCategory[] array = new Context.DataBaseCategory[3]
+			Dictionary<string, DataCenter> dataCenters = new Dictionary<string, DataCenter>();
+			Context.DataBaseCategory[] categories = new Context.DataBaseCategory[3]
 			{
 				Context.DataBaseCategory.TEST,
 				Context.DataBaseCategory.FormalProduct,
 				Context.DataBaseCategory.DEVELOPMENT
 			};
-			foreach (Context.DataBaseCategory dataBaseCategory in array)
+			foreach (Context.DataBaseCategory dataBaseCategory in categories)
 			{
 				List<DataCenter> dataCentersFromMC = DataCenterService.GetDataCentersFromMC(ServerUrl, dataBaseCategory);
 				// A null or empty result for one category is skipped rather than ending the loop.
@@ -31,11 +31,11 @@ namespace Kingdee.BOS.MultiLang.Util
 				{
 					foreach (DataCenter item in dataCentersFromMC)
 					{
-						dictionary[item.Id] = item;
+						dataCenters[item.Id] = item;
 					}
 				}
 			}
-			return dictionary.Values.ToList();
+			return dataCenters.Values.ToList();
 		}
 	}
 }

@@ -44,9 +44,8 @@ namespace Kingdee.BOS.MultiLang.Util
         {
             // Two or more results use the batch dialog; a single one uses a plain error or message
             // box. An empty collection fails at results[0].
-            var num = results.Count;
             // 根据结果展示提示消息
-            if (num > 1)
+            if (results.Count > 1)
             {
                 view.ShowOperateResult(results, "BOS_ListBatchTips");
                 return;

@@ -110,7 +110,7 @@ namespace Kingdee.BOS.MultiLang.Util
 
 		private static bool AuthPermissionBeforeShowF7Form(IDynamicFormView view, string strFormId, string strPermissionItemId)
 		{
-			List<BusinessObject> list = new List<BusinessObject>();
+			List<BusinessObject> businessObjects = new List<BusinessObject>();
 			BusinessObject businessObject = new BusinessObject
 			{
 				Id = strFormId,
@@ -118,14 +118,14 @@ namespace Kingdee.BOS.MultiLang.Util
 				SubSystemId = view.OpenParameter.SubSystemId,
 				PermissionControl = SupportPermissionControl(view, strFormId)
 			};
-			list.Add(businessObject);
-			List<PermissionAuthResult> source = PermissionServiceHelper.FuncPermissionAuth(view.Context, list, strPermissionItemId);
+			businessObjects.Add(businessObject);
+			List<PermissionAuthResult> authResults = PermissionServiceHelper.FuncPermissionAuth(view.Context, businessObjects, strPermissionItemId);
 			// Only the result whose Id is empty decides the outcome; with no such result the check
 			// passes.
-			IEnumerable<PermissionAuthResult> enumerable = from p in source
+			IEnumerable<PermissionAuthResult> blankIdResults = from p in authResults
 				where p.Id.EqualsIgnoreCase("")
 				select p;
-			if (enumerable.Count() > 0 && !enumerable.FirstOrDefault().Passed)
+			if (blankIdResults.Count() > 0 && !blankIdResults.FirstOrDefault().Passed)
 			{
 				view.ShowMessage(ResManager.LoadKDString("没有目标单据的“查看”权限！", "002439030013942", SubSystemType.SL));
 				return false;

@@ -42,21 +42,21 @@ namespace Kingdee.BOS.MultiLang.Util {
                     Directory.CreateDirectory(LogFilePath.Substring(0, i));
                 }
 
-                using (var text = File.CreateText(LogFilePath)) {
+                using (var writer = File.CreateText(LogFilePath)) {
                     if (printToConsole) {
                         Console.WriteLine(logInfo);
                     }
-                    text.WriteLine(logInfo);
+                    writer.WriteLine(logInfo);
 
                 }
             }
             else {
-                using (var text = File.AppendText(LogFilePath)) {
+                using (var writer = File.AppendText(LogFilePath)) {
                     if (printToConsole) {
                         Console.WriteLine(logInfo);
                     }
 
-                    text.WriteLine(logInfo);
+                    writer.WriteLine(logInfo);
                 }
             }
         }
@@ -100,13 +100,13 @@ namespace Kingdee.BOS.MultiLang.Util {
                     Directory.CreateDirectory(filepath.Substring(0, i));
                 }
 
-                using (var text = File.CreateText(filepath)) {
-                    text.WriteLine(logInfo);
+                using (var writer = File.CreateText(filepath)) {
+                    writer.WriteLine(logInfo);
                 }
             }
             else {
-                using (var text = File.AppendText(filepath)) {
-                    text.WriteLine(logInfo);
+                using (var writer = File.AppendText(filepath)) {
+                    writer.WriteLine(logInfo);
                 }
             }
         }

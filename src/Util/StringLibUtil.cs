@@ -28,13 +28,13 @@ namespace Kingdee.BOS.MultiLang.Util {
                 return false;
             }
 
-            int minAscii = Convert.ToInt32("4e00", 16); //一  
-            int maxAscii = Convert.ToInt32("9fff", 16);
+            int minCode = Convert.ToInt32("4e00", 16); //一  
+            int maxCode = Convert.ToInt32("9fff", 16);
 
             for (int i = 0; i < input.Length; i++) {
                 try {
                     int code = char.ConvertToUtf32(input, i);
-                    if (code >= minAscii && code <= maxAscii) {
+                    if (code >= minCode && code <= maxCode) {
                         return true;
                     }
                     if (char.IsSurrogatePair(input, i)) {
