@@ -445,7 +445,7 @@ namespace Kingdee.BOS.MultiLang.Proxy
                 // had their source updated are not written here.
                 if (!ListUtils.IsEmpty(saves))
                 {
-                    var res = BusinessDataServiceHelper.Save(CTX, saves.Values.ToArray()).Count();
+                    BusinessDataServiceHelper.Save(CTX, saves.Values.ToArray());
                 }
             }
         }
@@ -587,7 +587,7 @@ namespace Kingdee.BOS.MultiLang.Proxy
                 {
                     MetaDataMultiLangTransItem tempTranItem = new MetaDataMultiLangTransItem(it);
                     tempTranItem.WordPK = 0;
-                    tempTranItem.WordID = GetWorkId(it);
+                    tempTranItem.WordID = GetWordId(it);
                     tempTranItem.TypeName = this.GetResTypeName(it.DataEntity);
                     tempTranItem.PropertyName = it.Property.Name;
                     tempTranItem.SourceLocaleId = this.LangContext.SourceLocaleID;
@@ -712,7 +712,7 @@ namespace Kingdee.BOS.MultiLang.Proxy
             return false;
         }
 
-        private string GetWorkId(LocaleValueItem p)
+        private string GetWordId(LocaleValueItem p)
         {
             return p.Id;
         }

@@ -263,9 +263,9 @@ namespace Kingdee.BOS.MultiLang.Proxy
             }
 
             
-            var list1 = new List<int>() { Xmldata.ModelTypeId };
+            var modelTypeIds = new List<int>() { Xmldata.ModelTypeId };
             // Only the first domain model returned for the form's model type is used.
-            DomainModel element = MetaDataServiceHelper.GetDomainModelList(ctx, list1)[0];
+            DomainModel element = MetaDataServiceHelper.GetDomainModelList(ctx, modelTypeIds)[0];
             var builder = new MultiLangItemBuilder(list, new DomainModleDcxmlBinder(element));
             builder.SourceLocaleId = sourceLocaleID;
             builder.DestLocaleId = destLocaleID;
@@ -313,7 +313,7 @@ namespace Kingdee.BOS.MultiLang.Proxy
                 XmlDataMutiLangTransItem tempTranItem = new XmlDataMutiLangTransItem(p)
                 {
                     WordPK = 0,
-                    WordID = GetWorkId(p),
+                    WordID = GetWordId(p),
                     TypeName = GetResTypeName(p.DataEntity),
                     PropertyName = p.Property.Name,
                     SourceLocaleId = LangContext.SourceLocaleID,
@@ -330,7 +330,7 @@ namespace Kingdee.BOS.MultiLang.Proxy
                 if (mapWithDB)
                 {
                     // Word ids are matched ignoring case, and the first matching row is taken.
-                    var tempWord = dataCollection.FirstOrDefault(q => ((q["fwordid"]).ToString()).EqualsIgnoreCase(tempTranItem.WordID));
+                    var tempWord = dataCollection.FirstOrDefault(q => q["fwordid"].ToString().EqualsIgnoreCase(tempTranItem.WordID));
                     if (tempWord == null)
                     {
                         //对于等于却没有同步到数据库的词条则直接同步入库
@@ -343,7 +343,7 @@ namespace Kingdee.BOS.MultiLang.Proxy
                     }
                     else
                     {
-                        int id = int.Parse((tempWord["id"]).ToString());
+                        int id = int.Parse(tempWord["id"].ToString());
                         tempTranItem.WordPK = id;
 
                         tempTranItem.InValidStatus = tempWord["finvalidestatus"];
@@ -356,13 +356,13 @@ namespace Kingdee.BOS.MultiLang.Proxy
                         // the stored source text is used, but only if the stored one is not blank.
                         if (LangContext.SourceLocaleID != "2052" && !CheckTranslatability(sourceItemValue) && !ObjectUtils.IsNullOrEmptyOrWhiteSpace(tempWord["fsourcevalue"]))
                         {
-                            tempTranItem.SourceValue = (tempWord["fsourcevalue"]).ToString();
+                            tempTranItem.SourceValue = tempWord["fsourcevalue"].ToString();
                         }
                         // A stored target value replaces the one from the definition unless it is
                         // null or empty; a whitespace-only stored value still replaces it.
                         if (!ObjectUtils.IsNullOrEmpty(tempWord["fdestvalue"]))
                         {
-                            tempTranItem.DestValue = (tempWord["fdestvalue"]).ToString();
+                            tempTranItem.DestValue = tempWord["fdestvalue"].ToString();
                         }
                     }
                 }
@@ -373,7 +373,7 @@ namespace Kingdee.BOS.MultiLang.Proxy
             //检查是否有已经翻译过的词条，而语言包源文本中已经不含这些词条了
             if (mapWithDB && this.InvalidateDeleteWordOpen)
             {
-                var removedWords = dataCollection.Where(w => !_MultiLangWordTransList.ContainsKey(((w["fwordid"]).ToString()))).Select(s => Convert.ToInt32(s["id"])).ToList();
+                var removedWords = dataCollection.Where(w => !_MultiLangWordTransList.ContainsKey(w["fwordid"].ToString())).Select(s => Convert.ToInt32(s["id"])).ToList();
                 if (!ListUtils.IsEmpty(removedWords))
                 {
                     //作废词条
@@ -389,11 +389,11 @@ namespace Kingdee.BOS.MultiLang.Proxy
             // returned null or produced no text list.
             if (MultiLangXmlDataList == null)
             {
-                throw new KDException("**", ResManager.LoadKDString("翻译目标的多语言元数据对象为空！", "002439030013882", SubSystemType.BOS, new object[0]));
+                throw new KDException("**", ResManager.LoadKDString("翻译目标的多语言元数据对象为空！", "002439030013882", SubSystemType.BOS));
             }
             if (MultiLangXmlDataList.LocaleValueList == null)
             {
-                throw new KDException("**", ResManager.LoadKDString("翻译目标的多语言元数据对象的多语言词条列表为空！", "002439030013885", SubSystemType.BOS, new object[0]));
+                throw new KDException("**", ResManager.LoadKDString("翻译目标的多语言元数据对象的多语言词条列表为空！", "002439030013885", SubSystemType.BOS));
             }
         }      
 
@@ -403,7 +403,7 @@ namespace Kingdee.BOS.MultiLang.Proxy
             return !string.IsNullOrWhiteSpace(sourceValue) && !StringUtils.IsNumeric(sourceValue);
         }
 
-        private string GetWorkId(LocaleValueItem p)
+        private string GetWordId(LocaleValueItem p)
         {
             return p.Id;
         }
@@ -416,49 +416,49 @@ namespace Kingdee.BOS.MultiLang.Proxy
         {
             if (entity is BarItem)
             {
-                return ResManager.LoadKDString("菜单项", "002073010000421", SubSystemType.BOS, new object[0]);
+                return ResManager.LoadKDString("菜单项", "002073010000421", SubSystemType.BOS);
             }
             if (entity is Field)
             {
-                return ResManager.LoadKDString("字段", "002073010000424", SubSystemType.BOS, new object[0]);
+                return ResManager.LoadKDString("字段", "002073010000424", SubSystemType.BOS);
             }
             if (entity is FieldAppearance)
             {
-                return ResManager.LoadKDString("字段外观", "002073010000427", SubSystemType.BOS, new object[0]);
+                return ResManager.LoadKDString("字段外观", "002073010000427", SubSystemType.BOS);
             }
             if (entity is Kingdee.BOS.Core.Metadata.EntityElement.Entity)
             {
-                return ResManager.LoadKDString("实体", "002073010000430", SubSystemType.BOS, new object[0]);
+                return ResManager.LoadKDString("实体", "002073010000430", SubSystemType.BOS);
             }
             if (entity is EntityAppearance)
             {
-                return ResManager.LoadKDString("实体外观", "002073010000433", SubSystemType.BOS, new object[0]);
+                return ResManager.LoadKDString("实体外观", "002073010000433", SubSystemType.BOS);
             }
             if (entity is ControlAppearance)
             {
-                return ResManager.LoadKDString("控件外观", "002073010000436", SubSystemType.BOS, new object[0]);
+                return ResManager.LoadKDString("控件外观", "002073010000436", SubSystemType.BOS);
             }
             if (entity is StatusItem)
             {
-                return ResManager.LoadKDString("单据状态", "002073010000439", SubSystemType.BOS, new object[0]);
+                return ResManager.LoadKDString("单据状态", "002073010000439", SubSystemType.BOS);
             }
             if (entity is FormOperation)
             {
-                return ResManager.LoadKDString("操作", "002073010000442", SubSystemType.BOS, new object[0]);
+                return ResManager.LoadKDString("操作", "002073010000442", SubSystemType.BOS);
             }
             if (entity is FormBusinessService)
             {
-                return ResManager.LoadKDString("表单服务", "002073010000445", SubSystemType.BOS, new object[0]);
+                return ResManager.LoadKDString("表单服务", "002073010000445", SubSystemType.BOS);
             }
             if (entity is AbstractValidation)
             {
-                return ResManager.LoadKDString("校验规则", "002073010000448", SubSystemType.BOS, new object[0]);
+                return ResManager.LoadKDString("校验规则", "002073010000448", SubSystemType.BOS);
             }
             if (entity is EntityServiceRule)
             {
-                return ResManager.LoadKDString("实体服务规则", "002439030013918", SubSystemType.BOS, new object[0]);
+                return ResManager.LoadKDString("实体服务规则", "002439030013918", SubSystemType.BOS);
             }
-            return ResManager.LoadKDString("其他", "002073010000451", SubSystemType.BOS, new object[0]);
+            return ResManager.LoadKDString("其他", "002073010000451", SubSystemType.BOS);
         }
 
         private void UpdateWordPK(DynamicObject[] words)
@@ -468,9 +468,9 @@ namespace Kingdee.BOS.MultiLang.Proxy
             {
                 // Rows whose WORDID is not in the current list are skipped, leaving their items
                 // untouched.
-                if (_MultiLangWordTransList.ContainsKey(((dyObj["WORDID"]).ToString())))
+                if (_MultiLangWordTransList.ContainsKey(dyObj["WORDID"].ToString()))
                 {
-                    _MultiLangWordTransList[((dyObj["WORDID"]).ToString())].WordPK = int.Parse((dyObj["Id"]).ToString());
+                    _MultiLangWordTransList[dyObj["WORDID"].ToString()].WordPK = int.Parse(dyObj["Id"].ToString());
                 }
             }
         }
