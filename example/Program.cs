@@ -40,11 +40,11 @@ solution["DestLocaleId"] = 1033;
 solution["DBId"] = targetCtx.DBId;
 BusinessDataServiceHelper.Save(toolCtx, solution);
 
-// J6: collect the form's words.
+// Collect the form's words.
 var langCtx = new LangToolContext { FormID = "SAL_Order", SourceLocaleID = "2052", DestLocaleID = "1033", ListFormID = FormIdConst.BOS_LangFormTransBill };
 new MultiLangMetaDataProxy(toolCtx, langCtx, targetCtx).SyncMultiLangWordList(true, false, true);
 
-// J1: translate the form's name, then approve it, on rows loaded from the translation bill.
+// Translate the form's name, then approve it, on rows loaded from the translation bill.
 var tranInfo = MetaDataServiceHelper.GetFormMetaData(toolCtx, FormIdConst.BOS_LangFormTransBill).BusinessInfo;
 // The host's list gives each collected word its untranslated entry.
 var wordInfo = MetaDataServiceHelper.GetFormMetaData(toolCtx, FormIdConst.BOS_LangFormWordBill).BusinessInfo;
@@ -70,7 +70,7 @@ foreach (var command in new AbstractStateConvertCommand[] { new TranslateCommand
         results => Console.WriteLine(command.CommandName + ": " + string.Join("; ", results.Select(r => r.Message))));
 }
 
-// J9: write the saved translation back into the form of the target database.
+// Write the saved translation back into the form of the target database.
 LangToolUtil.SaveOperateDataMeta(toolCtx, langCtx, ResSourceType.Page, new[] { nameRow });
 
 foreach (var row in BusinessDataServiceHelper.Load(toolCtx, tranInfo, null, OQLFilter.CreateHeadEntityFilter("FOBJECTID = 'SAL_Order'")))

@@ -54,7 +54,7 @@ namespace MultiLang.Tests
             }
         }
 
-        // J1: the good row is converted, stamped, saved (history if asked); the bad one gets an error, unsaved.
+        // The good row is converted, stamped, saved (history if asked); the bad one gets an error, unsaved.
         [Theory]
         [InlineData("Translate", "x|Done|A|A", "x|Old|C|A", "B", "A", "ModifierId_Id", 100L, " --> Done")]
         [InlineData("Approve", "x|Done|B|A", "x||A|A", "C", "A", "ApproverId_Id", 100L, "审核")]
@@ -62,7 +62,7 @@ namespace MultiLang.Tests
         [InlineData("CancelTranslate", "x|Done|B|A", "x|Done|C|A", "A", "A", "ModifierId_Id", 0L, "取消翻译")]
         [InlineData("InValid", "x|Done|B|A", "x|Done|B|B", "B", "B", "InvaliderId_Id", 100L, "失效")]
         [InlineData("Valid", "x|Done|B|B", "x|Done|B|A", "B", "A", "InvaliderId_Id", 0L, "反失效")]
-        public void J1_EachCommandConvertsTheRowItAcceptsAndRejectsTheOther(string name, string good, string bad,
+        public void EachCommandConvertsTheRowItAcceptsAndRejectsTheOther(string name, string good, string bad,
             string status, string invalid, string stamp, long stampValue, string historyText)
         {
             foreach (bool history in new[] { true, false })
@@ -89,7 +89,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J1_ResultsPerRowAndCallbacksFollowWhatPassed()
+        public void ResultsPerRowAndCallbacksFollowWhatPassed()
         {
             var tool = TestHost.NewContext("tool");
             var rows = Entries(tool, "x|A1|B|A", "y|B1|B|A", "z||B|A");
@@ -127,7 +127,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J5_CommonWordBankStoresEachWordOnceAndAnswersPerCount()
+        public void CommonWordBankStoresEachWordOnceAndAnswersPerCount()
         {
             var ctx = TestHost.NewContext();
             var view = View(ctx);
@@ -146,7 +146,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J5_DomainWordBankKeepsAWordPerDomainAndRefusesRepeatsInABatch()
+        public void DomainWordBankKeepsAWordPerDomainAndRefusesRepeatsInABatch()
         {
             var ctx = TestHost.NewContext();
             var view = View(ctx);
@@ -165,7 +165,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J10_BatchTranThenBatchCancelTranOnEntriesOfOneSourceText()
+        public void BatchTranThenBatchCancelTranOnEntriesOfOneSourceText()
         {
             var tool = TestHost.NewContext("tool");
             var user = new DynamicObject(TestHost.Bill(tool, "SEC_User").GetDynamicObjectType());
@@ -189,7 +189,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J10_SyncCurSelectRowCopiesTheOneSelectedRowsTranslation()
+        public void SyncCurSelectRowCopiesTheOneSelectedRowsTranslation()
         {
             var ctx = TestHost.NewContext();
             var form = TestHost.SampleForm("LangList", "词条");
@@ -218,7 +218,7 @@ namespace MultiLang.Tests
         [InlineData(typeof(CodeStringOjbect), "程序提示语", "T_BAS_RESTEXTTRAN", FormIdConst.BOS_LangCodeStringTransBill)]
         [InlineData(typeof(CommonWordObject), "公共词库", "t_bas_rescommonwords", FormIdConst.BOS_LangCommonWordsBill)]
         [InlineData(typeof(DomainWordObject), "领域词库", "t_bas_resdomainwords", FormIdConst.BOS_LangDomainWordsBill)]
-        public void J18_DescriptorNamesItsLibraryAndBill(Type kind, string caption, string table, string formId)
+        public void DescriptorNamesItsLibraryAndBill(Type kind, string caption, string table, string formId)
         {
             var ctx = TestHost.NewContext();
             var d = (SearchBaseObject)Activator.CreateInstance(kind, ctx);
@@ -236,13 +236,13 @@ namespace MultiLang.Tests
         [InlineData(FormIdConst.BOS_LangCommonWordsBill, ResSourceType.CommonTerms)]
         [InlineData(FormIdConst.BOS_LangXmlTransBill, ResSourceType.XmlData)]
         [InlineData("BOS_LangViewTransBill", ResSourceType.View)]
-        public void J19_ListFormIdGivesItsSourceType(string listFormId, ResSourceType expected)
+        public void ListFormIdGivesItsSourceType(string listFormId, ResSourceType expected)
         {
             Assert.Equal(expected, new LangToolContext { ListFormID = listFormId }.ResSourceType);
         }
 
         [Fact]
-        public void J19_UnsetValuesAndAnUnknownListThrowTheirMessages()
+        public void UnsetValuesAndAnUnknownListThrowTheirMessages()
         {
             var lc = new LangToolContext { SourceLocaleID = " ", FormID = "" };
             Assert.Equal("未指定翻译方案！", Assert.Throws<NullReferenceException>(() => lc.SourceLocaleID).Message);

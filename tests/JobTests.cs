@@ -13,11 +13,11 @@ using ResSourceType = Kingdee.BOS.Lang.Enum.LangEnums.ResSourceType;
 
 namespace MultiLang.Tests
 {
-    /// <summary>One short test for each of the jobs J1, J6 and J9, through the library as a form plug-in joins it.</summary>
+    /// <summary>One short test each for collecting a form's words, translating and approving them, and writing them back, through the library as a form plug-in joins it.</summary>
     public class JobTests
     {
         [Fact]
-        public void J6_SyncCollectsTheFormsWordsWithAnIndexRecord()
+        public void SyncCollectsTheFormsWordsWithAnIndexRecord()
         {
             var tool = TestHost.NewContext("tool");
             var target = TestHost.NewContext("target");
@@ -32,7 +32,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J1_TranslateThenApproveSavesTheEntryWithHistory()
+        public void TranslateThenApproveSavesTheEntryWithHistory()
         {
             var tool = TestHost.NewContext("tool");
             var target = TestHost.NewContext("target");
@@ -58,7 +58,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J9_SaveOperateDataMetaWritesTheTranslationIntoTheTargetForm()
+        public void SaveOperateDataMetaWritesTheTranslationIntoTheTargetForm()
         {
             var tool = TestHost.NewContext("tool");
             var target = TestHost.NewContext("target");

@@ -20,7 +20,7 @@ using ResSourceType = Kingdee.BOS.Lang.Enum.LangEnums.ResSourceType;
 
 namespace MultiLang.Tests
 {
-    /// <summary>J15 (XML data language pack), J16 (data centers), J17 (logs), J20 (helpers).</summary>
+    /// <summary>XML data language pack, data centers, logs and helpers.</summary>
     public class PackTests
     {
         private static readonly string PackDir = Path.Combine(ConfigUtil.OutPutFolder, "1.0", "1033", "01BOS", "60");
@@ -61,7 +61,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J15_PackWithUpdateWritesTheTranslatedRowsOfEveryXmlObject()
+        public void PackWithUpdateWritesTheTranslatedRowsOfEveryXmlObject()
         {
             var tool = TestHost.NewContext("tool");
             var target = Target("R1", "R2");
@@ -84,7 +84,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J15_WithoutUpdateAFailingObjectIsLoggedAndTheRunGoesOn()
+        public void WithoutUpdateAFailingObjectIsLoggedAndTheRunGoesOn()
         {
             var tool = TestHost.NewContext("tool");
             var target = Target("R'0", "R1", "R2");
@@ -104,7 +104,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J15_CancelStopsTheRunAndAnotherDatabaseOnlyStepsTheProgress()
+        public void CancelStopsTheRunAndAnotherDatabaseOnlyStepsTheProgress()
         {
             var target = Target("R1");
             var cancelled = new XmlDataBuilderProxy(TestHost.NewContext("tool"), target, 2052, 1033) { Cancel = true };
@@ -120,7 +120,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J16_EachDataCenterOfTheServerComesBackOnce()
+        public void EachDataCenterOfTheServerComesBackOnce()
         {
             var mc = new Context { DBId = "ManagementCenter" };
             string url = "http://srv-" + Guid.NewGuid().ToString("N");
@@ -139,7 +139,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J17_LogLinesLandInTheirFilesAndTheFolderIsMadeOnFirstWrite()
+        public void LogLinesLandInTheirFilesAndTheFolderIsMadeOnFirstWrite()
         {
             LogHelper.InitInstance();
             LogHelper.WriteLogText("first");
@@ -182,7 +182,7 @@ namespace MultiLang.Tests
         [InlineData(5, "B", "A", "", "Qty", true, BOSEnums.Enu_MetaObjTransStatus.xz)]
         [InlineData(5, "C", "A", "Quantity", "Amount", true, BOSEnums.Enu_MetaObjTransStatus.xz)]
         [InlineData(5, "A", "B", null, "Amount", true, BOSEnums.Enu_MetaObjTransStatus.sfyz)]
-        public void J20_TranslatedStatusIsToTranslateAtTheFirstUntranslatedItem(int wordPk, string status, string invalid, string dest, string tranSource,
+        public void TranslatedStatusIsToTranslateAtTheFirstUntranslatedItem(int wordPk, string status, string invalid, string dest, string tranSource,
             bool checkWordPk, BOSEnums.Enu_MetaObjTransStatus expected)
         {
             var items = new List<MetaDataMultiLangTransItem> { Item(7, "C", "A", "Quantity", "Qty"), Item(wordPk, status, invalid, dest, tranSource) };
@@ -192,7 +192,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J20_UpdateTranslatedWordsAreTheNewAndTheChangedOnes()
+        public void UpdateTranslatedWordsAreTheNewAndTheChangedOnes()
         {
             var same = Item(5, "C", "A", "Quantity", "QTY");
             var added = Item(0, "A", "A", null, null);
@@ -202,7 +202,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J20_DoContextActionRunsUnderTheUsersCultureAndRestoresIt()
+        public void DoContextActionRunsUnderTheUsersCultureAndRestoresIt()
         {
             var before = CultureInfo.CurrentCulture;
             CultureInfo.CurrentCulture = new CultureInfo(2052);
@@ -222,7 +222,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J20_EachSourceTypeNamesTheListThatTranslatesIt()
+        public void EachSourceTypeNamesTheListThatTranslatesIt()
         {
             var map = LangToolUtil.GetResSourceTypeFormIdDictionary();
 
@@ -232,7 +232,7 @@ namespace MultiLang.Tests
         [Theory]
         [InlineData("a  b", 1033, 3)]
         [InlineData("Sales order", 2052, 11)]
-        public void J20_WordsAreCountedBySpacesIn1033AndByCharactersElsewhere(string text, int localeId, int expected)
+        public void WordsAreCountedBySpacesIn1033AndByCharactersElsewhere(string text, int localeId, int expected)
         {
             Assert.Equal(expected, WordHelper.Instance.ComputeWordsCount(text, localeId));
         }
@@ -243,14 +243,14 @@ namespace MultiLang.Tests
         [InlineData("Ωmega", true, false)]
         [InlineData("😀数量", true, true)]
         [InlineData("", false, false)]
-        public void J20_TextNeedsTranslationWhenItHoldsChineseLetters(string text, bool chaLang, bool chinese)
+        public void TextNeedsTranslationWhenItHoldsChineseLetters(string text, bool chaLang, bool chinese)
         {
             Assert.Equal(chaLang, StringLibUtil.ChaLang(text));
             Assert.Equal(chinese, StringLibUtil.HasChineseLetter(text));
         }
 
         [Fact]
-        public void J20_EscapeSequenceTurnsEscapedTextIntoLineBreaks()
+        public void EscapeSequenceTurnsEscapedTextIntoLineBreaks()
         {
             Assert.Equal("a\r\nb", @"a\r\nb".EscapeSequence());
         }

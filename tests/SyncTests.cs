@@ -16,7 +16,7 @@ using static Kingdee.BOS.Core.FormIdConst;
 
 namespace MultiLang.Tests
 {
-    /// <summary>Word sync of forms (J6), layouts (J7), XML data (J8); metadata loading (J21).</summary>
+    /// <summary>Word sync of forms, layouts and XML data; metadata loading.</summary>
     public class SyncTests
     {
         private const string ViewWords = "BOS_LangViewWordBill", XmlWords = "BOS_LangXmlWordBill";
@@ -185,7 +185,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J7_LayoutSyncCollectsItsWordsInTheLayoutBills()
+        public void LayoutSyncCollectsItsWordsInTheLayoutBills()
         {
             SaveFormAndLayout();
 
@@ -231,7 +231,7 @@ namespace MultiLang.Tests
         [Theory]
         [InlineData(790)]
         [InlineData(760)]
-        public void J8_XmlSyncCollectsTheWordsPerModelType_AndResyncsAChange(int modelTypeId)
+        public void XmlSyncCollectsTheWordsPerModelType_AndResyncsAChange(int modelTypeId)
         {
             var data = XmlData(modelTypeId, "X1", "下推规则");
             MetaDataServiceFactory.Save(target, data);
@@ -273,7 +273,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J21_CacheGivesTheCachedFormUntilItsStoredVersionChanges()
+        public void CacheGivesTheCachedFormUntilItsStoredVersionChanges()
         {
             var form = TestHost.SampleForm("C1", "销售订单");
             MetaDataServiceHelper.Save(target, form);

@@ -23,7 +23,7 @@ using ResSourceType = Kingdee.BOS.Lang.Enum.LangEnums.ResSourceType;
 
 namespace MultiLang.Tests
 {
-    /// <summary>Jobs J2, J3, J11, J12, J13 and J14: dialogs, replacers, filter fields, permissions, lookups and grid paging.</summary>
+    /// <summary>Dialogs, replacers, filter fields, permissions, lookups and grid paging.</summary>
     public class ViewTests
     {
         private static void Sql(Context ctx, string sql, params object[] values)
@@ -50,7 +50,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J2_EachCommandShowsItsFloatingFormOverTheView()
+        public void EachCommandShowsItsFloatingFormOverTheView()
         {
             var view = new FormView(TestHost.NewContext(), TestHost.SampleForm("F1", "词条列表"));
             Action<FormResult> back = r => { };
@@ -79,7 +79,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J3_EnglishReplacesLiterallyKeepingEdgeSpacesOthersByRegularExpression()
+        public void EnglishReplacesLiterallyKeepingEdgeSpacesOthersByRegularExpression()
         {
             var en = ReplacerFactory.GetReplacer("1033");
             Assert.Equal("Sum (USD) due", en.Replace("Total (usd) due", "total (USD)", "Sum (USD)", true));
@@ -94,13 +94,13 @@ namespace MultiLang.Tests
         [InlineData("1033", "Total (USD)", "(usd)", false, false)]
         [InlineData("3076", "Total", "T.tal", false, true)]
         [InlineData("3076", "total", "T.tal", true, true)]
-        public void J3_IsMatchTakesThePatternByLocaleAndCaseOption(string locale, string input, string pattern, bool ignoreCase, bool expected)
+        public void IsMatchTakesThePatternByLocaleAndCaseOption(string locale, string input, string pattern, bool ignoreCase, bool expected)
         {
             Assert.Equal(expected, ReplacerFactory.GetReplacer(locale).IsMatch(input, pattern, ignoreCase));
         }
 
         [Fact]
-        public void J11_FilterFieldsOfTheChosenEntriesAreAddedOnceWithTheirEntitiesSelectable()
+        public void FilterFieldsOfTheChosenEntriesAreAddedOnceWithTheirEntitiesSelectable()
         {
             var ctx = TestHost.NewContext();
             var list = ListView(ctx);
@@ -119,7 +119,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J11_WithoutEntitiesEveryEntryIsTakenAndFieldsKeepTheirAppearance()
+        public void WithoutEntitiesEveryEntryIsTakenAndFieldsKeepTheirAppearance()
         {
             var ctx = TestHost.NewContext();
             var filterView = new FormView(ctx, TestHost.SampleForm("FLT", "过滤")) { ParentFormView = ListView(ctx) };
@@ -138,7 +138,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J12_MappedToolbarItemsFollowThePermissionRowsUnmappedPass()
+        public void MappedToolbarItemsFollowThePermissionRowsUnmappedPass()
         {
             var ctx = TestHost.NewContext();
             Sql(ctx, "INSERT INTO T_SEC_FUNCPERMISSION (FUSERID, FOBJECTTYPEID, FPERMISSIONITEMID) VALUES (@p0, @p1, @p2)", 100, "BOS_LangFormTransBill", "aa019112fa3c412c8af1938b7d542507");
@@ -177,7 +177,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J13_TheChosenUsersNamesLandInTheField()
+        public void TheChosenUsersNamesLandInTheField()
         {
             var view = LookupView(TestHost.NewContext(), out var userField);
 
@@ -190,7 +190,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J13_NumbersJoinAndAnotherPropertyIsReadForTheEntryRow()
+        public void NumbersJoinAndAnotherPropertyIsReadForTheEntryRow()
         {
             var view = LookupView(TestHost.NewContext(), out var userField);
 
@@ -205,7 +205,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J13_ACallbackReplacesTheDefaultAndNoViewPermissionShowsNoList()
+        public void ACallbackReplacesTheDefaultAndNoViewPermissionShowsNoList()
         {
             var ctx = TestHost.NewContext();
             var view = LookupView(ctx, out var userField);
@@ -225,7 +225,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J14_GotoRowTurnsToThePageHoldingTheRowAndFocusesIt()
+        public void GotoRowTurnsToThePageHoldingTheRowAndFocusesIt()
         {
             var view = new FormView(TestHost.NewContext(), TestHost.SampleForm("F1", "词条列表"));
             var rows = (DynamicObjectCollection)view.Model.DataObject["FEntity"];

@@ -15,7 +15,7 @@ using ResSourceType = Kingdee.BOS.Lang.Enum.LangEnums.ResSourceType;
 
 namespace MultiLang.Tests
 {
-    /// <summary>J9: translations written back into the target metadata; J4: simplified to traditional Chinese.</summary>
+    /// <summary>Translations written back into the target metadata; simplified to traditional Chinese.</summary>
     public class WriteBackTests
     {
         /// <summary>The saved translation entries of the object's words, each given its text.</summary>
@@ -30,7 +30,7 @@ namespace MultiLang.Tests
         }
 
         [Fact]
-        public void J9_SaveOperateDataMetaWritesXmlTranslationsIntoEveryTargetHoldingTheObject()
+        public void SaveOperateDataMetaWritesXmlTranslationsIntoEveryTargetHoldingTheObject()
         {
             var tool = TestHost.NewContext("tool");
             var targets = new[] { TestHost.NewContext("t1"), TestHost.NewContext("t2") };
@@ -116,7 +116,7 @@ namespace MultiLang.Tests
         [InlineData(3076, "為眾人發布軟件着裝裏面説話網絡，共 3 項。𣈶𣯶")]
         [InlineData(1028, "為眾人發布軟件著裝裡面說話網絡，共 3 項。𣈶𣯶")]
         [InlineData(5124, "爲衆人發布軟件着裝裏面說話網絡，共 3 項。𣈶𣯶")]
-        public void J4_S2TGivesTheSentenceInTheRegionsTraditionalCharacters(int region, string expected)
+        public void S2TGivesTheSentenceInTheRegionsTraditionalCharacters(int region, string expected)
         {
             Assert.Equal(expected, KDTransTool.S2T("为众人发布软件着装里面说话网络，共 3 项。暅毶", region));
         }
