@@ -77,11 +77,11 @@ namespace Kingdee.BOS.MultiLang.Util
 						// "A;B". Any other property is read only for the first selected row.
 						if (retPropertyName.EqualsIgnoreCase(field.LookUpObject.NameFieldName))
 						{
-							value = string.Join(";", listSelectedRowCollection.Select((ListSelectedRow w) => w.Name));
+							value = string.Join(";", listSelectedRowCollection.Select(w => w.Name));
 						}
 						else if (retPropertyName.EqualsIgnoreCase(field.LookUpObject.NumberFieldName))
 						{
-							value = string.Join(";", listSelectedRowCollection.Select((ListSelectedRow w) => w.Number));
+							value = string.Join(";", listSelectedRowCollection.Select(w => w.Number));
 						}
 						else
 						{

@@ -379,7 +379,7 @@ namespace Kingdee.BOS.MultiLang.Util
             {
                 if (action != null)
                 {
-                    action.Invoke();
+                    action();
                 }
             }
             finally
@@ -516,7 +516,7 @@ namespace Kingdee.BOS.MultiLang.Util
             {
                 return false;
             }
-            if (ListUtils.IsEmpty<DynamicObject>(curSaveDatas) || curSaveDatas.FirstOrDefault((DynamicObject w) => !w.DynamicObjectType.Properties.ContainsKey("ObjectId")) != null)
+            if (ListUtils.IsEmpty(curSaveDatas) || curSaveDatas.FirstOrDefault(w => !w.DynamicObjectType.Properties.ContainsKey("ObjectId")) != null)
             {
                 return false;
             }
@@ -618,7 +618,7 @@ namespace Kingdee.BOS.MultiLang.Util
         {
             return (from p in items
                     where p.WordPK == 0 || !StringUtils.EqualsIgnoreCase(p.SourceValue, p.TranSourceValue)
-                    select p).ToList<MetaDataMultiLangTransItem>();
+                    select p).ToList();
         }
     }
 }
